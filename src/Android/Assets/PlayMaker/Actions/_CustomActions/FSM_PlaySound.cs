@@ -1,0 +1,40 @@
+using HutongGames.PlayMaker;
+using GartaLin.Services;
+using UnityEngine;
+
+[HutongGames.PlayMaker.Tooltip("Custom actions")]
+[UIHint(UIHint.Variable)]
+public class FSM_PlaySound : FsmStateAction
+{
+	// Целевой объект
+	public FsmGameObject go = new FsmGameObject();
+	// Время задержки
+	public FsmFloat time = new FsmFloat();
+	// Имя звука
+	public FsmString soundName = new FsmString();
+	// Позиция звука
+	public FsmVector3 soundPosition = new FsmVector3();
+
+	public override void Reset()
+	{
+		base.Reset();
+		go.Value = null;
+		time.Value = 0;
+		soundName.Value = null;
+	}
+
+	public override void OnUpdate()
+	{
+		time.Value -= Time.deltaTime;
+		if (time.Value < 0) {
+			// Play sound here
+			SoundManager.GetInstance ().PlaySound (soundName.Value);
+			Finish ();
+		}
+	}
+
+	public override void OnEnter ()
+	{
+	}
+
+}

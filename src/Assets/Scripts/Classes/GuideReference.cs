@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GartaLin.Classes
+{
+    public class GuideReference : MonoBehaviour
+    {
+        public GuideAsset asset;
+    }
+}

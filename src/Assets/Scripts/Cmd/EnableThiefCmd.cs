@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GartaLin.Classes
+{
+    public class EnableThiefCmd
+    {
+        public bool state;
+    }
+}

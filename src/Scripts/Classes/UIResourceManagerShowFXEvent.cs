@@ -1,0 +1,12 @@
+using uFrame.Kernel;
+using UnityEngine;
+using UniRx;
+
+namespace GartaLin
+{
+    public class UIResourceManagerShowFXEvent
+    {
+        
+
+    }   
+}

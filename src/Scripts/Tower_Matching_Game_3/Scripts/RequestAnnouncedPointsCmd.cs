@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace GartaLin
+{
+	public class RequestAnnouncedPointsCmd 
+	{
+        public GameObject target;
+        public PathPoint[] result;
+	}
+}

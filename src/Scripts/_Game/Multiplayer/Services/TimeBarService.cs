@@ -1,0 +1,11 @@
+using GartaLin.Classes;
+using GartaLin.Services;
+using UnityEngine;
+
+namespace GartaLin.Services
+{
+    public class ShowTimeBarCmd
+    {
+        public ITaskTarget target;
+    }
+}
