@@ -4,6 +4,7 @@ using System.Collections;
 using GartaLin;
 using GartaLin.Services;
 using GartaLin.Components;
+using GartaLin.Utils;
 
 namespace GartaLin.Classes
 {
@@ -23,7 +24,7 @@ namespace GartaLin.Classes
 
         protected override IEnumerator Start()
         {
-            Analytics.Analytics.CustomEvent("MainMenuEnter");
+            UnityEngine.Analytics.Analytics.CustomEvent("MainMenuEnter");
             SoundManager.GetInstance().PlaySound("assign", false, -1f);
 
             var pm = UserProfileManager.GetInstance();

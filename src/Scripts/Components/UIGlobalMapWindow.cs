@@ -8,6 +8,7 @@ using Assets.Game.Components;
 
 using GartaLin.Classes;
 using GartaLin.Services;
+using GartaLin.Utils;
 
 
 namespace GartaLin.Components

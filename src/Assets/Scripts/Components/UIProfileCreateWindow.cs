@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Text.RegularExpressions;
 using GartaLin.Classes;
 using GartaLin.Services;
+using GartaLin.Utils;
 
 namespace GartaLin.Components
 {

@@ -2,6 +2,7 @@ using GartaLin.Classes;
 using UnityEngine;
 using UnityEngine.UI;
 using GartaLin.Services;
+using GartaLin.Utils;
 
 namespace GartaLin.Components
 {

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using GartaLin.Classes;
 using GartaLin.Services;
+using GartaLin.Utils;
 
 namespace GartaLin.Components
 {

@@ -4,11 +4,9 @@ using System;
 using GartaLin.Components;
 using GartaLin.Classes.Pool;
 using GartaLin.Classes;
-using GartaLin.Classes.Helpers;
 using GartaLin.Services;
 using UnityEngine.Audio;
 using GartaLin;
-using Invert.Core;
 
 namespace GartaLin.Services
 {

@@ -1,15 +1,14 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using CoreGame;
 using UnityEngine;
 using GartaLin.Classes;
 using GartaLin.Components;
-using GartaLin.Storage;
 using UnityEngine.UI;
 using uFrame.Kernel;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
+using GartaLin.Utils;
 
 namespace GartaLin.Services
 {

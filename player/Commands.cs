@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// The typed commands: the pointer and keys as a player would use them, waiting, and `look` at the screen.
+    /// </summary>
+    public class Commands
+    {
+        readonly TextWriter output;
+
+        public Commands(TextWriter output)
+        {
+            this.output = output;
+        }
+
+        public void Run(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return;
+            output.WriteLine("> " + line);
+            var parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            var arg = parts.Length > 1 ? parts[1] : null;
+            switch (parts[0])
+            {
+                case "click": Click(arg, 0); break;
+                case "rclick": Click(arg, 1); break;
+                case "hover": Hover(arg); break;
+                case "press": Press(arg); break;
+                case "key": Key(arg); break;
+                case "type": Type(arg, parts.Length > 2 ? parts[2] : ""); break;
+                case "wait": Engine.Run(float.Parse(arg ?? "1", CultureInfo.InvariantCulture)); break;
+                case "look": Look(arg); break;
+                default: output.WriteLine("unknown command: " + parts[0]); break;
+            }
+        }
+
+        GameObject Find(string name)
+        {
+            var go = name == null ? null : GameObject.Find(name);
+            if (go == null) output.WriteLine("no object " + name);
+            return go;
+        }
+
+        static Vector3 PointOf(GameObject go)
+        {
+            var collider = go.GetComponent<Collider2D>();
+            return collider != null ? collider.bounds.center : go.transform.position;
+        }
+
+        void Click(string name, int button)
+        {
+            var go = Find(name);
+            if (go == null) return;
+            Input.mousePosition = PointOf(go);
+            Input.PressButton(button);
+            Engine.Frame();
+            Input.ReleaseButton(button);
+        }
+
+        void Hover(string name)
+        {
+            var go = Find(name);
+            if (go == null) return;
+            Input.mousePosition = PointOf(go);
+            if (go.transform is RectTransform) EventSystem.current.Hover(go);
+            Engine.Frame();
+        }
+
+        void Press(string name)
+        {
+            var go = Find(name);
+            if (go == null) return;
+            if (!EventSystem.current.Click(go)) output.WriteLine(name + " cannot be pressed");
+            Engine.Frame();
+        }
+
+        void Key(string name)
+        {
+            if (!Enum.TryParse(name, out KeyCode key))
+            {
+                output.WriteLine("no key " + name);
+                return;
+            }
+            Input.PressKey(key);
+            Engine.Frame();
+        }
+
+        void Type(string name, string text)
+        {
+            var go = Find(name);
+            if (go == null) return;
+            var field = go.GetComponent<InputField>();
+            if (field == null)
+            {
+                output.WriteLine(name + " is not an input field");
+                return;
+            }
+            field.text = text;
+            Engine.Frame();
+        }
+
+        /// <summary>Prints what is on the screen: the visible objects with their texts, images and states.</summary>
+        public void Look(string name)
+        {
+            var roots = name != null ? new[] { Find(name) }.Where(go => go != null)
+                : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
+            output.WriteLine("[" + Application.loadedLevelName + "]");
+            foreach (var root in roots.ToList()) Print(root, 0, output);
+        }
+
+        /// <summary>Writes the object and its visible children; false when nothing of it is visible.</summary>
+        static bool Print(GameObject go, int depth, TextWriter target)
+        {
+            if (!go.activeInHierarchy) return false;
+            var group = go.GetComponent<CanvasGroup>();
+            if (group != null && group.alpha <= 0f) return false;
+            var line = new StringBuilder(new string(' ', depth * 2) + go.name);
+            bool shown = Describe(go, line);
+            var children = new StringWriter();
+            foreach (Transform child in go.transform) shown |= Print(child.gameObject, depth + 1, children);
+            if (!shown) return false;
+            target.WriteLine(line);
+            target.Write(children);
+            return true;
+        }
+
+        static bool Describe(GameObject go, StringBuilder line)
+        {
+            int length = line.Length;
+            var input = go.GetComponent<InputField>();
+            if (input != null) line.Append(" [input \"" + input.text + "\"]");
+            var button = go.GetComponent<Button>();
+            if (button != null) line.Append(button.interactable ? " [button]" : " [button, disabled]");
+            var text = go.GetComponent<Text>();
+            if (text != null && input == null && text.text.Length > 0) line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+            var mesh = go.GetComponent<TextMesh>();
+            if (mesh != null && !string.IsNullOrEmpty(mesh.text)) line.Append(" \"" + mesh.text + "\"");
+            var image = go.GetComponent<Image>();
+            if (image != null)
+            {
+                line.Append(" [image" + (image.sprite != null ? " " + image.sprite.name : ""));
+                if (image.fillAmount < 1f) line.Append(" fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
+                if (image.color.a < 1f) line.Append(" alpha " + image.color.a.ToString("0.00", CultureInfo.InvariantCulture));
+                line.Append("]");
+            }
+            var sprite = go.GetComponent<SpriteRenderer>();
+            if (sprite != null && sprite.enabled && sprite.sprite != null) line.Append(" [sprite " + sprite.sprite.name + "]");
+            return line.Length > length;
+        }
+    }
+}

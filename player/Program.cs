@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        /// <summary>Loads "init", then runs each typed command until the input ends or the game quits.</summary>
+        public static int Main(string[] args)
+        {
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Scenes.Register();
+            Engine.LoadSceneNow("init");
+            var commands = new Commands(Console.Out);
+            string line;
+            while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+            {
+                commands.Run(line);
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using GartaLin;
+using uFrame.Kernel;
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>"kernel": the uFrame kernel with the services of the menus.</summary>
+    public static class KernelScene
+    {
+        public static void Build()
+        {
+            var kernel = Player.Build.Object<uFrameKernel>("Kernel");
+            var services = Player.Build.Object("Services", kernel.transform);
+            services.AddComponent<InputService>();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>Every scene the game loads, by name, with the builder of what it holds.</summary>
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            Engine.RegisterScene("init", InitScene.Build);
+            Engine.RegisterScene("kernel", KernelScene.Build);
+            Engine.RegisterScene("mainmenu", MainMenuScene.Build);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace GartaLin.Classes
+{
+    public enum eGameMode
+    {
+        NONE,
+        RELAX,
+        CHALLENGE,
+        SUPERHARD
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.IO;
+using GartaLin.Classes;
+using Player;
+using uFrame.Kernel;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// A fresh start of the player, as the program makes it, with its saves in a new temporary folder:
+    /// typed commands go through the player's own command runner, and the output is kept.
+    /// </summary>
+    public class Session
+    {
+        readonly StringWriter output = new StringWriter();
+        readonly Commands commands;
+
+        public Session(string saves = null)
+        {
+            Saves = saves ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Saves);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Saves);
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            Console.SetOut(output);
+            Engine.Reset();
+            uFrameKernel.DestroyKernel();
+            UserProfileManager.instance = null;
+            UserProfileManager.storage = new Hashtable();
+            OptionsManager.isLoaded = false;
+            Scenes.Register();
+            Engine.LoadSceneNow("init");
+            commands = new Commands(output);
+        }
+
+        /// <summary>The folder of the saves: a later session given it starts as the program restarted.</summary>
+        public string Saves { get; }
+
+        public string Output { get { return output.ToString(); } }
+
+        /// <summary>Runs the command lines and returns what they printed.</summary>
+        public string Run(params string[] lines)
+        {
+            int start = output.GetStringBuilder().Length;
+            foreach (var line in lines) commands.Run(line);
+            return output.ToString().Substring(start);
+        }
+
+        /// <summary>What `look` prints of the named object (or the whole screen).</summary>
+        public string Look(string name = null)
+        {
+            return Run(name == null ? "look" : "look " + name);
+        }
+    }
+}
