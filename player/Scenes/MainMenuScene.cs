@@ -83,6 +83,8 @@ namespace Player
             var window = Player.Build.Window<UIModeSelectWindow>("ui-mode-select-window", canvas);
             var t = window.transform;
             Player.Build.Label(t, "header", "ui.mode.header");
+            window.currentText = Player.Build.Text(t, "current");
+            window.currentText.transform.localPosition = new Vector3(0, 180, 0);
             Column(Player.Build.Button(t, "relax", "ui.mode.relax", () => window.SelectMode((int)eGameMode.RELAX)),
                 Player.Build.Button(t, "challenge", "ui.mode.challenge", () => window.SelectMode((int)eGameMode.CHALLENGE)),
                 Player.Build.Button(t, "superhard", "ui.mode.superhard", () => window.SelectMode((int)eGameMode.SUPERHARD)));

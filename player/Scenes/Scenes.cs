@@ -10,6 +10,9 @@ namespace Player
             Engine.RegisterScene("init", InitScene.Build);
             Engine.RegisterScene("kernel", KernelScene.Build);
             Engine.RegisterScene("mainmenu", MainMenuScene.Build);
+            Engine.RegisterScene("map_ce", MapScene.Build);
+            Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
+            for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
         }
     }
 }

@@ -95,6 +95,8 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
 
+        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -169,6 +171,8 @@ namespace UnityEngine
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
 
         public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
+
+        public T GetComponentInChildren<T>(bool includeInactive) { return owner.GetComponentInChildren<T>(includeInactive); }
 
         public T GetComponentInParent<T>() { return owner.GetComponentsInParents<T>().FirstOrDefault(); }
 

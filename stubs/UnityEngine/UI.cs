@@ -108,7 +108,7 @@ namespace UnityEngine.EventSystems
                 if (rect.GetComponent<UI.Graphic>() == null || !Blocks(rect.gameObject)) continue;
                 rect.GetWorldCorners(corners);
                 var p = eventData.position;
-                if (p.x >= corners[0].x && p.x <= corners[2].x && p.y >= corners[0].y && p.y <= corners[2].y)
+                if (p.x > corners[0].x && p.x < corners[2].x && p.y > corners[0].y && p.y < corners[2].y)
                 {
                     raycastResults.Add(new RaycastResult { gameObject = rect.gameObject });
                 }

@@ -1,7 +1,7 @@
 using GartaLin.Classes;
 using GartaLin.Components;
 using UnityEngine;
-using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace Assets.Game.Components
 {
@@ -9,7 +9,7 @@ namespace Assets.Game.Components
     /// Кнопка уровня на карте. Уровень открыт, если профиль его открыл (ключ GetLevelKey) или он первый;
     /// закрытый уровень не выбирается.
     /// </summary>
-    public class UILevelMapAdvancedButton : MonoBehaviour, IPointerClickHandler
+    public class UILevelMapAdvancedButton : Button
     {
         public enum eLevelState
         {
@@ -61,12 +61,10 @@ namespace Assets.Game.Components
             }
         }
 
-        public void OnPointerClick(PointerEventData eventData)
+        public void Start()
         {
-            if (State != eLevelState.LOCKED)
-            {
-                GetComponentInParent<UIGlobalMapWindow>().Select(this);
-            }
+            interactable = State != eLevelState.LOCKED;
+            onClick.AddListener(() => GetComponentInParent<UIGlobalMapWindow>().Select(this));
         }
     }
 }

@@ -1,5 +1,7 @@
 using GartaLin.Classes;
 using GartaLin.Services;
+using GartaLin.Utils;
+using UnityEngine.UI;
 
 namespace GartaLin.Components
 {
@@ -10,11 +12,20 @@ namespace GartaLin.Components
     {
         public static UIModeSelectWindow instance;
 
+        public Text currentText;
+
         public override void Awake()
         {
             base.Awake();
             instance = this;
             gameObject.SetActive(false);
+        }
+
+        public override void Show()
+        {
+            base.Show();
+            var mode = UserProfileManager.GetInstance().GetCurrentProfile().GetGameMode();
+            currentText.text = string.Format(TR._("ui.mode.current"), TR._("ui.mode." + mode.ToString().ToLower()));
         }
 
         public void SelectMode(int mode)

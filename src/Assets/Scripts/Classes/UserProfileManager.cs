@@ -359,7 +359,7 @@ namespace GartaLin.Classes
 
         public static string GetHash(string profileName)
         {
-            var num = profileName.GetHashCode();
+            var num = profileName.Aggregate(17, (hash, c) => unchecked(hash * 31 + c));
             return num >= 0 ? num.ToString() : (-num).ToString();
         }
 

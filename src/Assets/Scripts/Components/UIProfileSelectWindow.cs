@@ -56,7 +56,7 @@ namespace GartaLin.Components
                 if (i < manager.profiles.Length)
                 {
                     slots[i].gameObject.SetActive(true);
-                    slots[i].GetComponentInChildren<Text>().text = manager.profiles[i].name;
+                    slots[i].GetComponentInChildren<Text>(true).text = manager.profiles[i].name;
                 }
                 else
                 {
@@ -77,7 +77,7 @@ namespace GartaLin.Components
                 if (slots[i].gameObject.activeSelf)
                 {
                     slots[i].GetComponent<Image>().color = new Color(1,1,1,(selectedIndex != i)?0.3f:1);
-                    slots[i].GetComponentInChildren<Text>().color = (selectedIndex != i) ? Color.grey : Color.black;
+                    slots[i].GetComponentInChildren<Text>(true).color = (selectedIndex != i) ? Color.grey : Color.black;
                 }
             }
         }

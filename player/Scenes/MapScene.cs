@@ -1,0 +1,36 @@
+using Assets.Game.Components;
+using GartaLin.Components;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>"map_ce": the world map with a button for each level, the score, the scroll and roll buttons.</summary>
+    public static class MapScene
+    {
+        public const int Levels = 55;
+
+        public static void Build()
+        {
+            Player.Build.Camera();
+            var map = Player.Build.Ui("map", null, 1280, 800).AddComponent<UIGlobalMapWindow>();
+            var t = map.transform;
+            map.scrollRect = Player.Build.Ui("scroll", t).AddComponent<ScrollRect>();
+            var content = map.scrollRect.transform;
+            for (int i = 0; i < Levels; i++)
+            {
+                var button = Player.Build.Button<UILevelMapAdvancedButton>(content, "level" + i, null, null);
+                button.transform.localPosition = new Vector3(i * 60, 0, 0);
+                button.isBonus = UIGlobalMapWindow.IsBonusLevel(i);
+                Player.Build.Image(button.transform, "selected", "map/selected").gameObject.SetActive(false);
+            }
+            map.scoreText = Player.Build.Text(t, "score");
+            map.arrowLeft = Player.Build.Image(t, "arrow-left", "map/arrow-left");
+            map.arrowRight = Player.Build.Image(t, "arrow-right", "map/arrow-right");
+            map.rollLeftButton = Player.Build.Button<UIRollButton>(t, "roll-left", null, null);
+            map.rollRightButton = Player.Build.Button<UIRollButton>(t, "roll-right", null, null);
+            Player.Build.Button(t, "play", "ui.map.play", map.Play);
+            Player.Build.Button(t, "mainmenu", "ui.map.mainmenu", map.MainMenu);
+        }
+    }
+}
