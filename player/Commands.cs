@@ -79,7 +79,13 @@ namespace Player
         {
             var go = Find(name);
             if (go == null) return;
-            if (!EventSystem.current.Click(go)) output.WriteLine(name + " cannot be pressed");
+            if (!EventSystem.current.Down(go))
+            {
+                output.WriteLine(name + " cannot be pressed");
+                return;
+            }
+            Engine.Frame();
+            EventSystem.current.Up(go);
             Engine.Frame();
         }
 
@@ -153,7 +159,12 @@ namespace Player
                 line.Append("]");
             }
             var sprite = go.GetComponent<SpriteRenderer>();
-            if (sprite != null && sprite.enabled && sprite.sprite != null) line.Append(" [sprite " + sprite.sprite.name + "]");
+            if (sprite != null && sprite.enabled && sprite.sprite != null)
+            {
+                line.Append(" [sprite " + sprite.sprite.name + (sprite.color.a < 1f ? " alpha " + sprite.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "") + "]");
+            }
+            var scroll = go.GetComponent<ScrollRect>();
+            if (scroll != null) line.Append(" [scroll " + scroll.horizontalNormalizedPosition.ToString("0.00", CultureInfo.InvariantCulture) + "]");
             return line.Length > length;
         }
     }

@@ -1,4 +1,5 @@
 using GartaLin;
+using GartaLin.Services;
 using uFrame.Kernel;
 using UnityEngine;
 
@@ -12,6 +13,8 @@ namespace Player
             var kernel = Player.Build.Object<uFrameKernel>("Kernel");
             var services = Player.Build.Object("Services", kernel.transform);
             services.AddComponent<InputService>();
+            services.AddComponent<LevelSettingsService>();
+            services.AddComponent<ScoreService>();
         }
     }
 }

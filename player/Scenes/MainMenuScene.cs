@@ -123,7 +123,7 @@ namespace Player
             Player.Build.Button(window.transform, "ok", "ui.ok", window.Ok).transform.localPosition = new Vector3(0, -100, 0);
         }
 
-        static void PromptWindow(Transform canvas)
+        public static void PromptWindow(Transform canvas)
         {
             var window = Player.Build.Window<UIPromptWindow>("ui-prompt-window", canvas);
             var w = Player.Build.Ui("window", window.transform).transform;

@@ -1,5 +1,6 @@
 using Assets.Game.Components;
 using GartaLin.Components;
+using GartaLin.Services;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,6 +17,7 @@ namespace Player
             var map = Player.Build.Ui("map", null, 1280, 800).AddComponent<UIGlobalMapWindow>();
             var t = map.transform;
             map.scrollRect = Player.Build.Ui("scroll", t).AddComponent<ScrollRect>();
+            map.scrollRect.gameObject.AddComponent<UIScrollRectCenter>();
             var content = map.scrollRect.transform;
             for (int i = 0; i < Levels; i++)
             {
@@ -31,6 +33,24 @@ namespace Player
             map.rollRightButton = Player.Build.Button<UIRollButton>(t, "roll-right", null, null);
             Player.Build.Button(t, "play", "ui.map.play", map.Play);
             Player.Build.Button(t, "mainmenu", "ui.map.mainmenu", map.MainMenu);
+            Player.Build.Button(t, "castle", "ui.map.castle", map.Castle);
+            Player.Build.Button(t, "leaderboard", "ui.map.leaderboard", map.Leaderboard);
+            var achievements = Player.Build.Ui("achievements", t).transform;
+            foreach (var id in Achievements)
+            {
+                Player.Build.Image(achievements, id, "map/" + id).gameObject.AddComponent<UIGlobalMapAchievement>().achievementId = id;
+            }
+            MapHint(t);
+        }
+
+        public static readonly string[] Achievements = { "achievement_spell_0", "achievement_level_gold", "achievement_puzzle" };
+
+        /// <summary>The hint panel of the map and the castle.</summary>
+        public static void MapHint(Transform canvas)
+        {
+            var hint = Player.Build.Ui("ui-map-hint", canvas).AddComponent<UIMapHint>();
+            hint.headerText = Player.Build.Text(hint.transform, "header");
+            hint.descriptionText = Player.Build.Text(hint.transform, "description");
         }
     }
 }

@@ -11,6 +11,9 @@ namespace Player
             Engine.RegisterScene("kernel", KernelScene.Build);
             Engine.RegisterScene("mainmenu", MainMenuScene.Build);
             Engine.RegisterScene("map_ce", MapScene.Build);
+            Engine.RegisterScene("castle", CastleScene.Build);
+            Engine.RegisterScene("leaderboards", LeaderboardsScene.Build);
+            for (int i = 0; i < MapScene.Levels; i++) Engine.RegisterScene("level" + i, LevelScenes.Level(i));
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
         }

@@ -130,16 +130,25 @@ namespace UnityEngine.EventSystems
             if (target) Execute<IPointerEnterHandler>(target, h => h.OnPointerEnter(new PointerEventData(this)));
         }
 
-        /// <summary>A click on a UI object: enter, down, up and click, each to the nearest handler up the hierarchy.</summary>
-        public bool Click(GameObject target)
+        /// <summary>The pointer goes down on a UI object (after entering it), as the first half of a click.</summary>
+        public bool Down(GameObject target)
         {
             if (!Blocks(target)) return false;
             Hover(target);
-            var data = new PointerEventData(this) { position = target.transform.position };
-            Execute<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-            Execute<IPointerUpHandler>(target, h => h.OnPointerUp(data));
-            Execute<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+            Execute<IPointerDownHandler>(target, h => h.OnPointerDown(Data(target)));
             return true;
+        }
+
+        /// <summary>The pointer goes up on the object it went down on: up, then click.</summary>
+        public void Up(GameObject target)
+        {
+            Execute<IPointerUpHandler>(target, h => h.OnPointerUp(Data(target)));
+            if (Blocks(target)) Execute<IPointerClickHandler>(target, h => h.OnPointerClick(Data(target)));
+        }
+
+        PointerEventData Data(GameObject target)
+        {
+            return new PointerEventData(this) { position = target.transform.position };
         }
 
         static void Execute<T>(GameObject target, Action<T> call)
@@ -159,10 +168,23 @@ namespace UnityEngine.EventSystems
     }
 }
 
-namespace UnityEngine.UI
+namespace UnityEngine
 {
     public enum FontStyle { Normal, Bold }
 
+    public static class RectTransformUtility
+    {
+        /// <summary>The point on the rectangle's plane under a screen point (the cameras are identities).</summary>
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            return true;
+        }
+    }
+}
+
+namespace UnityEngine.UI
+{
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;

@@ -1,9 +1,21 @@
+using GartaLin.Classes;
 using uFrame.Kernel;
+using UniRx;
 
 namespace GartaLin.Services
 {
     /// <summary>
-    /// Лучшие результаты уровней в профиле: очки, звезды и время.
+    /// Итог уровня: звезды, время и очки.
+    /// </summary>
+    public class ScoreData
+    {
+        public int starsCount;
+        public int time;
+        public int pointsCount;
+    }
+
+    /// <summary>
+    /// Лучшие результаты уровней в профиле: больше очков и звезд, меньше времени.
     /// </summary>
     public class ScoreService : SystemServiceMonoBehavior
     {
@@ -20,6 +32,33 @@ namespace GartaLin.Services
         public static string GetKeyBestPointsRecord(int level)
         {
             return "best_points_" + level;
+        }
+
+        public override void Setup()
+        {
+            base.Setup();
+
+            this.OnEvent<ScoreData>().Subscribe(x =>
+            {
+                var level = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
+                var profile = UserProfileManager.GetInstance().GetCurrentProfile();
+                var points = profile.MODE_PREFIX(GetKeyBestPointsRecord(level));
+                var stars = profile.MODE_PREFIX(GetKeyBestStarsRecord(level));
+                var time = profile.MODE_PREFIX(GetKeyBestTimeRecord(level));
+
+                if (!profile.storage.ContainsKey(points) || x.pointsCount > profile.GetStorageInt(points))
+                {
+                    profile.storage[points] = x.pointsCount;
+                }
+                if (x.starsCount > profile.GetStorageInt(stars))
+                {
+                    profile.storage[stars] = x.starsCount;
+                }
+                if (x.time > 0 && (profile.GetStorageInt(time) == 0 || x.time < profile.GetStorageInt(time)))
+                {
+                    profile.storage[time] = x.time;
+                }
+            });
         }
     }
 }

@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 
 using GartaLin.Classes;
 using GartaLin.Services;
+using GartaLin.Utils;
 
 namespace GartaLin.Components
 {
