@@ -3,13 +3,12 @@ using UnityEngine;
 namespace GartaLin
 {
     /// <summary>
-    /// Тип нажатия: номер кнопки мыши (NORMAL - левая, ALTERNATE - правая), UP - отпускание.
+    /// Тип нажатия: номер кнопки мыши (NORMAL - левая, ALTERNATE - правая).
     /// </summary>
     public enum eInputType
     {
         NORMAL = 0,
-        ALTERNATE = 1,
-        UP = 2
+        ALTERNATE = 1
     }
 
     public class InputHitObjectEvent

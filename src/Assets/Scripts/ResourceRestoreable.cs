@@ -3,6 +3,7 @@ using HutongGames.PlayMaker;
 using System.Collections.Generic;
 using GartaLin.Services;
 using GartaLin.Classes;
+using UniRx;
 
 namespace GartaLin.Classes
 {

@@ -4,6 +4,7 @@ using UnityEngine;
 using GartaLin.Services;
 using uFrame.Kernel;
 using GartaLin.Classes;
+using UniRx;
 
 namespace GartaLin.Classes
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using uFrame.Kernel;
 using GartaLin.Services;
-using GartaLin.BehaviourTree;
 
 namespace GartaLin.Classes
 {

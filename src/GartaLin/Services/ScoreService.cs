@@ -15,6 +15,14 @@ namespace GartaLin.Services
     }
 
     /// <summary>
+    /// Очки за сделанное на уровне.
+    /// </summary>
+    public class PushScoreCmd
+    {
+        public int score;
+    }
+
+    /// <summary>
     /// Лучшие результаты уровней в профиле: больше очков и звезд, меньше времени.
     /// </summary>
     public class ScoreService : SystemServiceMonoBehavior

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections;
 using uFrame.Kernel;
 using System.Collections.Generic;
-using uFrame.Kernel.Serialization;
-using Invert.Core.GraphDesigner;
-using Invert.IOC;
 
 namespace GartaLin
 {

@@ -1,7 +1,5 @@
-using Invert.Common.UI;
 using GartaLin.Components;
 using uFrame.Kernel;
-using uFrame.Kernel.Serialization;
 using UnityEngine;
 
 namespace GartaLin.Classes

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
+using GartaLin.Utils;
 
 namespace GartaLin.Classes
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using GartaLin.Utils;
 
 namespace GartaLin.Components
 {

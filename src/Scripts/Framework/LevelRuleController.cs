@@ -2,12 +2,12 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using TDPUtils;
 using GartaLin.Components;
 using GartaLin.Classes;
 using uFrame.IOC;
 using uFrame.Kernel;
 using UniRx;
+using GartaLin.Utils;
 
 namespace GartaLin.Services
 {
@@ -125,7 +125,7 @@ namespace GartaLin.Services
 				{
 
                 // Change the soundtrack
-                SoundManager.GetInstance().PlayMusic("track_win");
+                SoundManager.GetInstance().PlayMusic(new[] { "track_win" });
                 
 					StartCoroutine(WinCoroutine());
 				}

@@ -5,6 +5,7 @@ using UnityEngine;
 using GartaLin.Classes;
 using UniRx;
 using GartaLin.Services;
+using GartaLin.Utils;
 
 public class ChangeEquipmentEvent
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using uFrame.Attributes;
 
 namespace GartaLin.Classes
 {

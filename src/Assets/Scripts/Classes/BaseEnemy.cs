@@ -1,4 +1,3 @@
-using Invert.uFrame.FSM;
 using UnityEngine;
 using GartaLin;
 using GartaLin.Classes;

@@ -1,4 +1,3 @@
-using Invert.uFrame.FSM;
 using GartaLin.Services;
 using GartaLin.Utils;
 using UnityEngine;

@@ -8,6 +8,7 @@ using UniRx;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using uFrame.Kernel;
+using GartaLin.Utils;
 
 
 namespace GartaLin.Classes

@@ -1,4 +1,3 @@
-using GartaLin.Game;
 using GartaLin.Interfaces;
 using GartaLin.Services;
 using UnityEngine;

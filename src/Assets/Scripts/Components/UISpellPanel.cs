@@ -2,7 +2,6 @@ using System;
 using uFrame.Kernel;
 using GartaLin.Classes;
 using GartaLin.Services;
-using uFrame.Attributes;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

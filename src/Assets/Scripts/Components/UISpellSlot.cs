@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GartaLin.Classes;
 using GartaLin.Services;
+using GartaLin.Utils;
 
 namespace GartaLin.Components
 {

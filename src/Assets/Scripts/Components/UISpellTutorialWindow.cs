@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using GartaLin.Classes;
 using GartaLin.Services;
 using uFrame.Kernel;
+using GartaLin.Utils;
 
 namespace GartaLin.Components
 {

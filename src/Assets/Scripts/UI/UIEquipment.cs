@@ -21,7 +21,7 @@ public class UIEquipmentDisplay : uFrameComponent, IEventSystemHandler, IPointer
     [HideInInspector]
     public CanvasGroup group;
 
-    public EquipmentService.eEquipmentType selectedEquipment = EquipmentService.eEquipmentType.None;
+    public EquipmentService.eEquipmentType selectedEquipment = EquipmentService.eEquipmentType.NONE;
 
     void Awake() {
         hintTransform = transform.FindChild("hint");
@@ -42,7 +42,7 @@ public class UIEquipmentDisplay : uFrameComponent, IEventSystemHandler, IPointer
     }
 
     public void UpdateState() {
-        if (selectedEquipment == EquipmentService.eEquipmentType.None) {
+        if (selectedEquipment == EquipmentService.eEquipmentType.NONE) {
             group.interactable = false;
             group.blocksRaycasts = false;
             group.alpha = 0f;
@@ -61,7 +61,7 @@ public class UIEquipmentDisplay : uFrameComponent, IEventSystemHandler, IPointer
     }
 
     public void OnPointerEnter(PointerEventData eventData) {
-        if (selectedEquipment != EquipmentService.eEquipmentType.None) {
+        if (selectedEquipment != EquipmentService.eEquipmentType.NONE) {
             StartCoroutine(_ShowHint());
         }
     }

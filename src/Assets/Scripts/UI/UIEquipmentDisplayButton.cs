@@ -15,7 +15,7 @@ public class UIEquipmentDisplayButton : uFrameComponent {
     [HideInInspector]
     public CanvasGroup group;
 
-    public EquipmentService.eEquipmentType selectedEquipment = EquipmentService.eEquipmentType.None;
+    public EquipmentService.eEquipmentType selectedEquipment = EquipmentService.eEquipmentType.NONE;
 
     void Awake() {
         button.onClick.AddListener(OnButtonClick);
@@ -36,7 +36,7 @@ public class UIEquipmentDisplayButton : uFrameComponent {
     }
 
     public void UpdateState() {
-        if (selectedEquipment == EquipmentService.eEquipmentType.None) {
+        if (selectedEquipment == EquipmentService.eEquipmentType.NONE) {
             group.interactable = false;
             group.blocksRaycasts = false;
             group.alpha = 0f;

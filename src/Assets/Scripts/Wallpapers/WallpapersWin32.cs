@@ -28,7 +28,7 @@ namespace GartaLin.Classes
             bool success = false;
             try
             {
-                string tempPath = Path.Combine(Path.GetTempPath(), Path.GetTempFileName() + ".jpg");
+                string tempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetTempFileName() + ".jpg");
                 File.Copy(filePath, tempPath);
 
                 var key = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true);

@@ -8,7 +8,6 @@ using uFrame.IOC;
 using uFrame.Kernel;
 using UnityEngine;
 using UniRx;
-using Invert.Core;
 
 namespace Assets.Game.Services
 {

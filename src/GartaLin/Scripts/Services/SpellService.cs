@@ -10,7 +10,6 @@ using GartaLin.Classes;
 using GartaLin.Components;
 using System.Linq;
 using UniRx;
-using Invert.Core;
 
 
 namespace GartaLin.Services

@@ -8,9 +8,7 @@ using uFrame.IOC;
 using uFrame.Kernel;
 using GartaLin.Services;
 using System.Linq;
-using GartaLin.Classes.Helpers;
 using UniRx;
-using Invert.Core;
 
 namespace GartaLin.Services
 {

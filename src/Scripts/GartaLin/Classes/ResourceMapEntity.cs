@@ -1,12 +1,12 @@
 using System;
 using System.Text;
 using GartaLin.Classes.CharacterActions;
-using Invert.Common;
 using GartaLin.Components;
 using GartaLin.Interfaces;
 using GartaLin.Services;
 using UniRx;
 using UnityEngine;
+using GartaLin.Utils;
 namespace GartaLin.Classes
 {
     public class ResourceMapEntity : MapEntity, IHintable, IOutlineHintable, ITaskTarget

@@ -6,6 +6,7 @@ using GartaLin.Classes.Path;
 using GartaLin.Classes.CharacterActions;
 using uFrame.Kernel;
 using System;
+using GartaLin.Utils;
 
 namespace GartaLin.Classes
 {

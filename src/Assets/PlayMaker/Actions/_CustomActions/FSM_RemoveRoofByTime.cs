@@ -1,4 +1,3 @@
-using GartaLin.Controllers.States;
 using GartaLin.Services;
 using UnityEngine;
 

@@ -14,6 +14,7 @@ namespace GartaLin
             RUNNING,
             FINISHED,
             CANCELLED,
+            INVALID,
         }
         public eTaskStatus status;
         public ITaskTarget target;

@@ -3,9 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UniRx;
 using GartaLin.Classes.Path;
-using uFrame.Attributes;
 using uFrame.Kernel;
-using uFrame.MVVM.Services;
 
 namespace GartaLin
 {

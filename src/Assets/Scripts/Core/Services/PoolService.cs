@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UniRx;
-using uFrame.Attributes;
 using uFrame.Kernel;
 using GartaLin;
 using GartaLin.Classes.Pool;

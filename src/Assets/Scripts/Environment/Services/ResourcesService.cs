@@ -1,9 +1,6 @@
 using System.Reflection.Emit;
 using UnityEngine;
-using GartaLin.Classes.Resources;
-using uFrame.Attributes;
 using uFrame.Kernel;
-using uFrame.MVVM.Commands;
 
 namespace GartaLin
 {

@@ -6,11 +6,10 @@ using UnityEngine.SceneManagement;
 using UniRx;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
-using uFrame.Attributes;
 using uFrame.Kernel;
 using uFrame.IOC;
-using CoreGame;
 using UnityEngine.Analytics.Experimental;
+using GartaLin.Utils;
 
 namespace GartaLin.Services
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using GartaLin.Classes.CharacterActions;
 using GartaLin.Components;
 using GartaLin.Services;
-using UFrame.EntityFramework;
 using UniRx;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -34,7 +33,9 @@ namespace GartaLin.Classes
             CUSTOM6 = 7,
             CUSTOM7 = 8,
             CUSTOM8 = 9,
-            CUSTOM9 = 10
+            CUSTOM9 = 10,
+            AURIKA = 11,
+            RAW_WORKER = 12
         }
 
         public enum eMovingState

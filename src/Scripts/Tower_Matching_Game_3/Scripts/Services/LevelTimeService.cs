@@ -2,9 +2,7 @@ using UnityEngine;
 using uFrame.IOC;
 using uFrame.Kernel;
 using UnityEngine.EventSystems;
-using Invert.Data;
 using System;
-using uFrame.Attributes;
 using UniRx;
 
 namespace GartaLin.Services
@@ -329,7 +327,7 @@ namespace GartaLin.Services
             int result = 0;
             foreach (var resource in resourceManager.GetResources())
             {
-                result += resource.Value * platedResource;
+                result += resource.Count * platedResource;
             }
             return result;
         }

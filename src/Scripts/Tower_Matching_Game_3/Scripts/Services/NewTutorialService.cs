@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using GartaLin.Services;
 using GartaLin.Classes;
+using GartaLin.Utils;
 
 namespace GartaLin.Services
 {
@@ -222,7 +223,7 @@ namespace GartaLin.Services
                 return;
             }
 
-            if (x.inputType == InputService.eInputType.UP && currentTarget != null && currentType == eTutorialType.ANYKEY)
+            if (x.inputType == eInputType.NORMAL && currentTarget != null && currentType == eTutorialType.ANYKEY)
             {
                 StopTutorial();
             }
@@ -248,7 +249,7 @@ namespace GartaLin.Services
                 return;
             }
 
-            if (x.inputType == InputService.eInputType.UP && currentTarget != null && currentTarget.IsInput(x.gameObject) && currentType == eTutorialType.OBJECT)
+            if (x.inputType == eInputType.NORMAL && currentTarget != null && currentTarget.IsInput(x.gameObject) && currentType == eTutorialType.OBJECT)
             {
                 StopTutorial();
             }

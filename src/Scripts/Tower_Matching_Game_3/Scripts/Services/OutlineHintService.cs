@@ -102,7 +102,7 @@ namespace GartaLin.Services
 
         private void Show(IOutlineHintable target, bool dynamic = false)
         {
-            if (target.GetHintType() == OutlineHintType.NONE)
+            if (target.GetHintType() == eHintType.NONE)
             {
                 return;
             }

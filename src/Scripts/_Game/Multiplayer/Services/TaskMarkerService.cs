@@ -5,6 +5,8 @@ using GartaLin.Classes.Path;
 using uFrame.Kernel;
 using UnityEngine;
 using GartaLin.Services;
+using uFrame.IOC;
+using UniRx;
 
 namespace GartaLin.Services
 {

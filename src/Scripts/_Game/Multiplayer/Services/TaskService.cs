@@ -9,8 +9,9 @@ using uFrame.Kernel;
 using System;
 using GartaLin;
 using GartaLin.Interfaces;
-using GartaLin.Testing;
-using GartaLin.UI.Panels.Game;
+using uFrame.IOC;
+using UniRx;
+using GartaLin.Utils;
 
 namespace GartaLin
 {

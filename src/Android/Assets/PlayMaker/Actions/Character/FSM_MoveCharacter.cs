@@ -1,5 +1,4 @@
 using UnityEngine;
-using GartaLin.Controllers;
 using GartaLin.Classes;
 using GartaLin.Classes.CharacterActions;
 using uFrame.Kernel;

@@ -1,5 +1,4 @@
 using GartaLin.Classes;
-using GartaLin.Controllers;
 using UnityEngine;
 
 namespace HutongGames.PlayMaker.Actions

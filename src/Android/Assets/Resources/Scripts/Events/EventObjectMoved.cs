@@ -1,5 +1,4 @@
 using GartaLin.Classes;
-using GartaLin.Controllers.States;
 
 namespace GartaLin.Events
 {

@@ -3,7 +3,6 @@ using GartaLin.Classes;
 using GartaLin.Components;
 using GartaLin.Classes.CharacterActions;
 using GartaLin;
-using Localization;
 using GartaLin.Services;
 using UnityEngine;
 

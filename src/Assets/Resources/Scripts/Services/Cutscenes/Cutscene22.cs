@@ -2,10 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using GartaLin.Classes;
 using GartaLin.Components;
-using GartaLin.Controllers.States;
 using GartaLin.Classes.CharacterActions;
 using GartaLin;
-using Localization;
 using UnityEngine;
 using GartaLin.Services;
 

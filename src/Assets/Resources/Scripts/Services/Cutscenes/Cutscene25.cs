@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using GartaLin.Classes;
-using GartaLin.Controllers.States;
 using GartaLin.Components;
 using GartaLin.Classes.CharacterActions;
 using GartaLin;
-using Localization;
 using UnityEngine;
 using GartaLin.Services;
 

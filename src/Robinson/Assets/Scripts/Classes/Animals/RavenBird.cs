@@ -9,7 +9,6 @@ using GartaLin.Classes.AnimalActions;
 using GartaLin.Components;
 using GartaLin.Interfaces;
 using GartaLin.Services;
-using GartaLin.Services.ResourceDrop;
 using GartaLin.Utils;
 using UniRx;
 using Object = UnityEngine.Object;
