@@ -39,7 +39,7 @@ namespace Player
                 case "type": Type(arg, parts.Length > 2 ? parts[2] : ""); break;
                 case "wait": Engine.Run(float.Parse(arg ?? "1", CultureInfo.InvariantCulture)); break;
                 case "look": Look(arg); break;
-                default: output.WriteLine("unknown command: " + parts[0]); break;
+                default: GartaLin.Services.WBConsole.Execute(line); break;
             }
         }
 
@@ -61,6 +61,7 @@ namespace Player
             var go = Find(name);
             if (go == null) return;
             Input.mousePosition = PointOf(go);
+            Engine.Frame();
             Input.PressButton(button);
             Engine.Frame();
             Input.ReleaseButton(button);
@@ -147,11 +148,15 @@ namespace Player
             var button = go.GetComponent<Button>();
             if (button != null) line.Append(button.interactable ? " [button]" : " [button, disabled]");
             var text = go.GetComponent<Text>();
-            if (text != null && input == null && text.text.Length > 0) line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+            if (text != null && input == null && text.text.Length > 0)
+            {
+                line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
+                if (text.color.r > 0.7f && text.color.g < 0.3f && text.color.b < 0.3f) line.Append(" (red)");
+            }
             var mesh = go.GetComponent<TextMesh>();
             if (mesh != null && !string.IsNullOrEmpty(mesh.text)) line.Append(" \"" + mesh.text + "\"");
             var image = go.GetComponent<Image>();
-            if (image != null)
+            if (image != null && image.enabled)
             {
                 line.Append(" [image" + (image.sprite != null ? " " + image.sprite.name : ""));
                 if (image.fillAmount < 1f) line.Append(" fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
@@ -163,6 +168,8 @@ namespace Player
             {
                 line.Append(" [sprite " + sprite.sprite.name + (sprite.color.a < 1f ? " alpha " + sprite.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "") + "]");
             }
+            var particles = go.GetComponent<ParticleSystem>();
+            if (particles != null && particles.isPlaying) line.Append(" [particles]");
             var scroll = go.GetComponent<ScrollRect>();
             if (scroll != null) line.Append(" [scroll " + scroll.horizontalNormalizedPosition.ToString("0.00", CultureInfo.InvariantCulture) + "]");
             return line.Length > length;

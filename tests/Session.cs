@@ -50,6 +50,33 @@ namespace Tests
             return output.ToString().Substring(start);
         }
 
+        /// <summary>
+        /// A session in a level: a profile that has the level open, chosen on the map and played from
+        /// the main menu; the briefing is closed and the level started.
+        /// </summary>
+        public static Session Level(int level)
+        {
+            var game = new Session();
+            game.Run("wait 3");
+            var manager = UserProfileManager.GetInstance();
+            manager.CreateProfile("Zed");
+            var profile = manager.GetProfile("Zed");
+            manager.SelectProfile(profile);
+            profile.storage["played"] = true;
+            profile.storage[profile.MODE_PREFIX(Assets.Game.Components.UILevelMapAdvancedButton.GetLevelKey(level))] = true;
+            manager.Save();
+            game.Run("press main-menu/play", "wait 3", "press map/scroll/level" + level, "press map/play", "wait 4",
+                "press ui-briefing/close", "wait 1", "click ui-start-panel", "wait 1");
+            return game;
+        }
+
+        /// <summary>The count that the resources panel shows for a resource.</summary>
+        public string Count(string resource)
+        {
+            var shown = Look("Kernel/UICanvas/resource-manager/" + resource + "/Text");
+            return shown.Substring(shown.IndexOf('"') + 1).Split('"')[0];
+        }
+
         /// <summary>What `look` prints of the named object (or the whole screen).</summary>
         public string Look(string name = null)
         {

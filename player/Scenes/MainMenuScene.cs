@@ -90,7 +90,7 @@ namespace Player
                 Player.Build.Button(t, "superhard", "ui.mode.superhard", () => window.SelectMode((int)eGameMode.SUPERHARD)));
         }
 
-        static void OptionsWindow(Transform canvas)
+        public static void OptionsWindow(Transform canvas)
         {
             var window = Player.Build.Window<UIOptionsWindow>("ui-options-window", canvas);
             var t = window.transform;

@@ -9,11 +9,13 @@ namespace Player
         {
             Engine.RegisterScene("init", InitScene.Build);
             Engine.RegisterScene("kernel", KernelScene.Build);
+            Engine.RegisterScene("levelkernel", LevelKernelScene.Build);
             Engine.RegisterScene("mainmenu", MainMenuScene.Build);
             Engine.RegisterScene("map_ce", MapScene.Build);
             Engine.RegisterScene("castle", CastleScene.Build);
             Engine.RegisterScene("leaderboards", LeaderboardsScene.Build);
             for (int i = 0; i < MapScene.Levels; i++) Engine.RegisterScene("level" + i, LevelScenes.Level(i));
+            Engine.RegisterScene("level1", Level1Scene.Build);
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
         }

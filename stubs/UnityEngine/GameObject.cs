@@ -141,11 +141,24 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             var path = name.TrimStart('/').Split('/');
-            foreach (var go in Engine.objects.ToList())
+            foreach (var go in Engine.Live.ToList())
             {
                 if (go.name != path[0] || !go.activeInHierarchy) continue;
-                var found = path.Length == 1 ? go.transform : go.transform.Find(string.Join("/", path.Skip(1)));
-                if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
+                var found = FindActive(go.transform, path, 1);
+                if (found != null) return found.gameObject;
+            }
+            return null;
+        }
+
+        /// <summary>The first active object down the path of names from this one.</summary>
+        static Transform FindActive(Transform from, string[] path, int index)
+        {
+            if (index == path.Length) return from.gameObject.activeInHierarchy ? from : null;
+            foreach (Transform child in from)
+            {
+                if (child.name != path[index]) continue;
+                var found = FindActive(child, path, index + 1);
+                if (found != null) return found;
             }
             return null;
         }

@@ -123,15 +123,28 @@ namespace UnityEngine
         }
 
         internal bool emitting = true;
-        public bool isPlaying { get; private set; }
+        [NonSerialized] bool playing;
+        [NonSerialized] float started;
+        public float duration = 1f;
+        public bool loop;
+
+        /// <summary>Playing for its duration of game time, or until stopped when it loops.</summary>
+        public bool isPlaying { get { return playing && (loop || Time.time - started < duration); } }
 
         public EmissionModule emission { get { return new EmissionModule { system = this }; } }
 
-        public void Play() { isPlaying = true; }
+        public void Play() { Play(false); }
 
-        public void Play(bool withChildren) { foreach (var p in Family(withChildren)) p.isPlaying = true; }
+        public void Play(bool withChildren)
+        {
+            foreach (var p in Family(withChildren))
+            {
+                p.playing = true;
+                p.started = Time.time;
+            }
+        }
 
-        public void Stop(bool withChildren) { foreach (var p in Family(withChildren)) p.isPlaying = false; }
+        public void Stop(bool withChildren) { foreach (var p in Family(withChildren)) p.playing = false; }
 
         public void Clear(bool withChildren) { }
 

@@ -30,6 +30,7 @@ namespace GartaLin.Components
             group.alpha = 0f;
             group.interactable = false;
             group.blocksRaycasts = false;
+            gameObject.SetActive(false);
         }
 
         public void OnAlphaUpdate(float alpha)

@@ -53,7 +53,7 @@ namespace GartaLin.Services
             });
             this.OnEvent<ShowErrorPathCmd>().Subscribe(x =>
             {
-                foreach (var point in x.path.GetPathToBlocker(0.5f))
+                foreach (var point in x.path.GetPathToBlocker(1f))
                 {
                     var dot = Instantiate(dotOriginal, dotOriginal.transform.parent);
                     dot.transform.position = point;

@@ -34,12 +34,12 @@ namespace GartaLin.Components {
 
         public void ShowWithCallback(System.Action callback, string header, string description, string[] goals) {
             closeCallback = callback;
-            transform.FindChild("main_container/header_text").GetComponentInChildren<Text>().text = header;
-            transform.FindChild("main_container/container/discription").GetComponentInChildren<Text>().text = description;
+            transform.FindChild("main_container/header_text").GetComponentInChildren<Text>(true).text = header;
+            transform.FindChild("main_container/container/discription").GetComponentInChildren<Text>(true).text = description;
             var goalsGo = transform.FindChild("main_container/container/goals");
             for(int i=0;i<goalsGo.childCount;i++) {
                 if (i < goals.Length) {
-                    goalsGo.GetChild(i).GetComponentInChildren<Text>().text = goals[i];
+                    goalsGo.GetChild(i).GetComponentInChildren<Text>(true).text = goals[i];
                 } else {
                     goalsGo.GetChild(i).gameObject.SetActive(false);
                 }

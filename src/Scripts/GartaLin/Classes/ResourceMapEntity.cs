@@ -563,6 +563,10 @@ namespace GartaLin.Classes
             {
                 PunchUp();
 
+                var hideMarker = new HideTaskMarkerCmd();
+                hideMarker.target = this;
+                Publish(hideMarker);
+
                 var showMarker = new ShowTaskMarkerCmd();
                 showMarker.target = this;
                 showMarker.isNormal = false;
