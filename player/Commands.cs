@@ -135,6 +135,11 @@ namespace Player
             var children = new StringWriter();
             foreach (Transform child in go.transform) shown |= Print(child.gameObject, depth + 1, children);
             if (!shown) return false;
+            if (go.GetComponent<GartaLin.Mover>() != null)
+            {
+                var p = go.transform.position;
+                line.Append(string.Format(CultureInfo.InvariantCulture, " @({0:0.0}, {1:0.0})", p.x, p.y));
+            }
             target.WriteLine(line);
             target.Write(children);
             return true;
@@ -148,7 +153,7 @@ namespace Player
             var button = go.GetComponent<Button>();
             if (button != null) line.Append(button.interactable ? " [button]" : " [button, disabled]");
             var text = go.GetComponent<Text>();
-            if (text != null && input == null && text.text.Length > 0)
+            if (text != null && input == null && !string.IsNullOrEmpty(text.text))
             {
                 line.Append(" \"" + text.text.Replace("\n", "\\n") + "\"");
                 if (text.color.r > 0.7f && text.color.g < 0.3f && text.color.b < 0.3f) line.Append(" (red)");
@@ -172,6 +177,7 @@ namespace Player
             if (particles != null && particles.isPlaying) line.Append(" [particles]");
             var scroll = go.GetComponent<ScrollRect>();
             if (scroll != null) line.Append(" [scroll " + scroll.horizontalNormalizedPosition.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+
             return line.Length > length;
         }
     }

@@ -82,7 +82,7 @@ namespace Player
         }
 
         /// <summary>A pile of a resource that a worker picks up (a prefab of Resources/SimpleResources).</summary>
-        static GameObject Pile(string id)
+        public static GameObject Pile(string id)
         {
             var pile = Player.Build.Object<ResourceMapEntity>(id);
             pile.id = id;

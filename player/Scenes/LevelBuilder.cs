@@ -76,22 +76,18 @@ namespace Player
             return Engine.Prefab(worker.gameObject);
         }
 
-        /// <summary>A house: its states (ruins, then one per level), a level's state with as many worker icons as the level.</summary>
+        /// <summary>A house: its states (ruins, then one per level), then a worker icon slot per level that RebuildIcons shows.</summary>
         public T House<T>(string name, string id, float x, float y, int level, GameObject worker, float entryX, float entryY) where T : LivingBuilding
         {
             var house = Entity<T>(name, id, x, y, entryX, entryY);
             house.level = level;
             house.workerPrefab = worker;
-            for (int i = 0; i <= 3; i++)
+            States(house, "buildings/" + id + "-0", "buildings/" + id + "-1", "buildings/" + id + "-2", "buildings/" + id + "-3");
+            for (int s = 0; s < 3; s++)
             {
-                var state = Build.Object<SpriteRenderer>(id + "-" + i, house.transform);
-                state.sprite = Build.Sprite("buildings/" + id + "-" + i);
-                for (int s = 0; s < i; s++)
-                {
-                    var slot = Build.Object<UIClipSlot>("slot" + s, state.transform);
-                    Build.Object<SpriteRenderer>("enabled", slot.transform).sprite = Build.Sprite("ui/worker-home");
-                    Build.Object<SpriteRenderer>("disabled", slot.transform).sprite = Build.Sprite("ui/worker-away");
-                }
+                var slot = Build.Object<UIClipSlot>("slot" + s, house.transform);
+                Build.Object<SpriteRenderer>("enabled", slot.transform).sprite = Build.Sprite("ui/worker-home");
+                Build.Object<SpriteRenderer>("disabled", slot.transform).sprite = Build.Sprite("ui/worker-away");
             }
             return house;
         }

@@ -286,6 +286,7 @@ namespace GartaLin.Classes
             }
 
             this.level++;
+            _config = null;
             LoadConfig();
             Publish(new GoalUpdateAttentionCmd());
         }
