@@ -31,9 +31,10 @@ namespace Player
             var arg = parts.Length > 1 ? parts[1] : null;
             switch (parts[0])
             {
-                case "click": Click(arg, 0); break;
+                case "click": Click(arg, 0, parts.Length > 2 && parts[2] == "hold"); break;
                 case "rclick": Click(arg, 1); break;
-                case "hover": Hover(arg); break;
+                case "hover": Hover(arg, parts.Length > 2 ? parts[2] : null); break;
+                case "release": Input.ReleaseButton(0); Engine.Frame(); break;
                 case "press": Press(arg); break;
                 case "key": Key(arg); break;
                 case "type": Type(arg, parts.Length > 2 ? parts[2] : ""); break;
@@ -56,7 +57,7 @@ namespace Player
             return collider != null ? collider.bounds.center : go.transform.position;
         }
 
-        void Click(string name, int button)
+        void Click(string name, int button, bool hold = false)
         {
             var go = Find(name);
             if (go == null) return;
@@ -64,11 +65,18 @@ namespace Player
             Engine.Frame();
             Input.PressButton(button);
             Engine.Frame();
-            Input.ReleaseButton(button);
+            if (!hold) Input.ReleaseButton(button);
         }
 
-        void Hover(string name)
+        void Hover(string name, string y)
         {
+            if (y != null && float.TryParse(name, NumberStyles.Float, CultureInfo.InvariantCulture, out float px)
+                && float.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out float py))
+            {
+                Input.mousePosition = new Vector3(px, py, 0);
+                Engine.Frame();
+                return;
+            }
             var go = Find(name);
             if (go == null) return;
             Input.mousePosition = PointOf(go);
@@ -167,6 +175,8 @@ namespace Player
             if (sprite != null && sprite.enabled && sprite.sprite != null)
             {
                 line.Append(" [sprite " + sprite.sprite.name + (sprite.color.a < 1f ? " alpha " + sprite.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "") + "]");
+                var at = go.transform.position;
+                if (go.GetComponent<Collider2D>() != null) line.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##})", at.x, at.y));
             }
             var particles = go.GetComponent<ParticleSystem>();
             if (particles != null && particles.isPlaying) line.Append(" [particles]");

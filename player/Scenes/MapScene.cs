@@ -26,6 +26,12 @@ namespace Player
                 button.isBonus = UIGlobalMapWindow.IsBonusLevel(i);
                 Player.Build.Image(button.transform, "selected", "map/selected").gameObject.SetActive(false);
             }
+            for (int i = 0; i < PuzzleScene.Count; i++)
+            {
+                var button = Player.Build.Button<UILevelMapAdvancedButton>(content, PuzzleScene.Name(i), null, null);
+                button.isPuzzle = true;
+                Player.Build.Image(button.transform, "selected", "map/selected").gameObject.SetActive(false);
+            }
             map.scoreText = Player.Build.Text(t, "score");
             map.arrowLeft = Player.Build.Image(t, "arrow-left", "map/arrow-left");
             map.arrowRight = Player.Build.Image(t, "arrow-right", "map/arrow-right");

@@ -16,6 +16,8 @@ namespace Player
             Engine.RegisterScene("leaderboards", LeaderboardsScene.Build);
             for (int i = 0; i < MapScene.Levels; i++) Engine.RegisterScene("level" + i, LevelScenes.Level(i));
             Engine.RegisterScene("level1", Level1Scene.Build);
+            Engine.RegisterScene("level9", Level9Scene.Build);
+            for (int i = 0; i < PuzzleScene.Count; i++) Engine.RegisterScene(PuzzleScene.Name(i), PuzzleScene.Build(i));
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
         }
