@@ -31,9 +31,10 @@ namespace Player
             var arg = parts.Length > 1 ? parts[1] : null;
             switch (parts[0])
             {
-                case "click": Click(arg, 0); break;
+                case "click": Click(arg, 0, parts.Length > 2 && parts[2] == "hold"); break;
                 case "rclick": Click(arg, 1); break;
-                case "hover": Hover(arg); break;
+                case "hover": Hover(arg, parts.Length > 2 ? parts[2] : null); break;
+                case "release": Input.ReleaseButton(0); Engine.Frame(); break;
                 case "press": Press(arg); break;
                 case "key": Key(arg); break;
                 case "type": Type(arg, parts.Length > 2 ? parts[2] : ""); break;
@@ -56,7 +57,7 @@ namespace Player
             return collider != null ? collider.bounds.center : go.transform.position;
         }
 
-        void Click(string name, int button)
+        void Click(string name, int button, bool hold = false)
         {
             var go = Find(name);
             if (go == null) return;
@@ -64,11 +65,18 @@ namespace Player
             Engine.Frame();
             Input.PressButton(button);
             Engine.Frame();
-            Input.ReleaseButton(button);
+            if (!hold) Input.ReleaseButton(button);
         }
 
-        void Hover(string name)
+        void Hover(string name, string y)
         {
+            if (y != null && float.TryParse(name, NumberStyles.Float, CultureInfo.InvariantCulture, out float px)
+                && float.TryParse(y, NumberStyles.Float, CultureInfo.InvariantCulture, out float py))
+            {
+                Input.mousePosition = new Vector3(px, py, 0);
+                Engine.Frame();
+                return;
+            }
             var go = Find(name);
             if (go == null) return;
             Input.mousePosition = PointOf(go);
@@ -135,10 +143,10 @@ namespace Player
             var children = new StringWriter();
             foreach (Transform child in go.transform) shown |= Print(child.gameObject, depth + 1, children);
             if (!shown) return false;
-            if (go.GetComponent<GartaLin.Mover>() != null)
+            if (go.GetComponent<GartaLin.Mover>() != null || go.GetComponent<Collider2D>() != null)
             {
                 var p = go.transform.position;
-                line.Append(string.Format(CultureInfo.InvariantCulture, " @({0:0.0}, {1:0.0})", p.x, p.y));
+                line.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##})", p.x, p.y));
             }
             target.WriteLine(line);
             target.Write(children);
@@ -165,13 +173,13 @@ namespace Player
             {
                 line.Append(" [image" + (image.sprite != null ? " " + image.sprite.name : ""));
                 if (image.fillAmount < 1f) line.Append(" fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
-                if (image.color.a < 1f) line.Append(" alpha " + image.color.a.ToString("0.00", CultureInfo.InvariantCulture));
+                if (image.color.a < 1f) line.Append(" alpha " + Mathf.Max(0f, image.color.a).ToString("0.00", CultureInfo.InvariantCulture));
                 line.Append("]");
             }
             var sprite = go.GetComponent<SpriteRenderer>();
             if (sprite != null && sprite.enabled && sprite.sprite != null)
             {
-                line.Append(" [sprite " + sprite.sprite.name + (sprite.color.a < 1f ? " alpha " + sprite.color.a.ToString("0.00", CultureInfo.InvariantCulture) : "") + "]");
+                line.Append(" [sprite " + sprite.sprite.name + (sprite.color.a < 1f ? " alpha " + Mathf.Max(0f, sprite.color.a).ToString("0.00", CultureInfo.InvariantCulture) : "") + "]");
             }
             var particles = go.GetComponent<ParticleSystem>();
             if (particles != null && particles.isPlaying) line.Append(" [particles]");

@@ -39,9 +39,9 @@ namespace Tests
         public void TheHerosCartDrivesToTheExitAtTheWin()
         {
             var game = Session.Level(3);
-            Assert.Contains("cart @(4.0, 1.0)", game.Look("cart"));
+            Assert.Contains("cart at (4, 1)", game.Look("cart"));
             game.Run("win", "wait 12");
-            Assert.Contains("cart @(8.0, 0.0)", game.Look("cart"));
+            Assert.Contains("cart at (8, 0)", game.Look("cart"));
         }
 
         [Fact]
