@@ -121,17 +121,22 @@ namespace Player
             var roots = name != null ? new[] { Find(name) }.Where(go => go != null)
                 : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
             output.WriteLine("[" + Application.loadedLevelName + "]");
-            foreach (var root in roots.ToList()) Print(root, 0, output);
+            foreach (var root in roots.ToList()) Print(root, 0, output, name != null);
         }
 
-        /// <summary>Writes the object and its visible children; false when nothing of it is visible.</summary>
-        static bool Print(GameObject go, int depth, TextWriter target)
+        /// <summary>Writes the object and its visible children (a named UI object with its place); false when nothing of it is visible.</summary>
+        static bool Print(GameObject go, int depth, TextWriter target, bool place = false)
         {
             if (!go.activeInHierarchy) return false;
             var group = go.GetComponent<CanvasGroup>();
             if (group != null && group.alpha <= 0f) return false;
             var line = new StringBuilder(new string(' ', depth * 2) + go.name);
             bool shown = Describe(go, line);
+            if (place && go.transform is RectTransform rect)
+            {
+                shown = true;
+                line.Append(string.Format(CultureInfo.InvariantCulture, " [at {0:0.#} {1:0.#}]", rect.anchoredPosition.x, rect.anchoredPosition.y));
+            }
             var children = new StringWriter();
             foreach (Transform child in go.transform) shown |= Print(child.gameObject, depth + 1, children);
             if (!shown) return false;

@@ -148,6 +148,8 @@ namespace Player
             var cutscene = Service<CutsceneService>();
             cutscene.top = Player.Build.Image(ui, "cutscene-top", "ui/letterbox").gameObject;
             cutscene.bottom = Player.Build.Image(ui, "cutscene-bottom", "ui/letterbox").gameObject;
+            cutscene.top.transform.localPosition = new Vector3(0, 100, 0);
+            cutscene.bottom.transform.localPosition = new Vector3(0, -100, 0);
             var tutorial = Service<NewTutorialService>();
             tutorial.tutorialWindow = Player.Build.Ui("ui-tutorial", ui, 300, 100).GetComponent<RectTransform>();
             Player.Build.Text(tutorial.tutorialWindow, "Text");
@@ -303,6 +305,8 @@ namespace Player
             for (int i = 0; i < 2; i++)
             {
                 var tooltip = Player.Build.Ui("dialogue" + i, panel, 400, 100).AddComponent<UIDialogueTooltip>();
+                tooltip.gameObject.AddComponent<Image>();
+                tooltip.transform.localPosition = new Vector3(i == 0 ? -300 : 300, -300, 0);
                 Player.Build.Image(Player.Build.Ui("icon", tooltip.transform).transform, "Image");
                 Player.Build.Text(Player.Build.Ui("back", tooltip.transform).transform, "Text");
             }

@@ -58,6 +58,22 @@ namespace HutongGames.PlayMaker
     }
 }
 
+namespace HutongGames.PlayMaker.Actions
+{
+    /// <summary>PlayMaker's Send Message action: calls a method by name on a game object (the owner when none is set).</summary>
+    public class SendMessage : FsmStateAction
+    {
+        public FsmGameObject gameObject = new FsmGameObject();
+        public FsmString functionName = new FsmString();
+
+        public override void OnEnter()
+        {
+            (gameObject.Value ?? Owner).SendMessage(functionName.Value);
+            Finish();
+        }
+    }
+}
+
 public class PlayMakerFSM : MonoBehaviour
 {
     class State

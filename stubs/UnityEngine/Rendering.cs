@@ -299,11 +299,38 @@ namespace UnityEngine
         public static void EndArea() { }
     }
 
+    /// <summary>
+    /// A bundle in a plain text form: an asset a section "[name]", each line "field = art, art" sets a field
+    /// of sprites, blank ones named after their paths.
+    /// </summary>
     public class AssetBundle : Object
     {
-        public static AssetBundle LoadFromFile(string path) { return null; }
+        readonly Dictionary<string, Dictionary<string, string>> assets = new Dictionary<string, Dictionary<string, string>>();
 
-        public T LoadAsset<T>(string name) where T : Object { return null; }
+        public static AssetBundle LoadFromFile(string path)
+        {
+            var bundle = new AssetBundle { name = Path.GetFileName(path) };
+            Dictionary<string, string> fields = null;
+            foreach (var line in File.ReadAllLines(path).Select(l => l.Trim()).Where(l => l.Length > 0 && l[0] != ';'))
+            {
+                if (line[0] == '[') bundle.assets[line.Trim('[', ']')] = fields = new Dictionary<string, string>();
+                else if (fields != null && line.Contains('=')) fields[line.Split('=')[0].Trim()] = line.Split('=')[1].Trim();
+            }
+            return bundle;
+        }
+
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            if (!assets.TryGetValue(name, out var fields)) return null;
+            var asset = (T)Activator.CreateInstance(typeof(T));
+            asset.name = name;
+            foreach (var field in fields)
+            {
+                var sprites = field.Value.Split(',').Select(p => Sprite.Create(new Texture2D(4, 4) { name = p.Trim() }, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f)));
+                typeof(T).GetField(field.Key).SetValue(asset, sprites.ToArray());
+            }
+            return asset;
+        }
     }
 
     public class AudioClip : Object
