@@ -129,11 +129,11 @@ namespace Player
             var roots = name != null ? new[] { Find(name) }.Where(go => go != null)
                 : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
             output.WriteLine("[" + Application.loadedLevelName + "]");
-            foreach (var root in roots.ToList()) Print(root, 0, output);
+            foreach (var root in roots.ToList()) Print(root, 0, output, name != null);
         }
 
-        /// <summary>Writes the object and its visible children; false when nothing of it is visible.</summary>
-        static bool Print(GameObject go, int depth, TextWriter target)
+        /// <summary>Writes the object and its visible children (a named UI object with its place); false when nothing of it is visible.</summary>
+        static bool Print(GameObject go, int depth, TextWriter target, bool place = false)
         {
             if (!go.activeInHierarchy) return false;
             var group = go.GetComponent<CanvasGroup>();
@@ -142,11 +142,12 @@ namespace Player
             bool shown = Describe(go, line);
             var children = new StringWriter();
             foreach (Transform child in go.transform) shown |= Print(child.gameObject, depth + 1, children);
-            if (!shown) return false;
-            if (go.GetComponent<GartaLin.Mover>() != null || go.GetComponent<Collider2D>() != null)
+            var rect = place ? go.transform as RectTransform : null;
+            if (!shown && rect == null) return false;
+            if (rect != null || go.GetComponent<GartaLin.Mover>() != null || go.GetComponent<Collider2D>() != null)
             {
-                var p = go.transform.position;
-                line.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##})", p.x, p.y));
+                Vector2 at = rect != null ? rect.anchoredPosition : (Vector2)go.transform.position;
+                line.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.##}, {1:0.##})", at.x, at.y));
             }
             target.WriteLine(line);
             target.Write(children);

@@ -20,6 +20,9 @@ namespace Player
             Engine.RegisterScene("level3", Level3Scene.Build);
             Engine.RegisterScene("level9", Level9Scene.Build);
             for (int i = 0; i < PuzzleScene.Count; i++) Engine.RegisterScene(PuzzleScene.Name(i), PuzzleScene.Build(i));
+            Engine.RegisterScene("level7", Level7Scene.Build);
+            Engine.RegisterScene("level22", Level22Scene.Build);
+            Engine.RegisterScene("level25", Level25Scene.Build);
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
         }
