@@ -170,6 +170,12 @@ namespace Player
             }
             var particles = go.GetComponent<ParticleSystem>();
             if (particles != null && particles.isPlaying) line.Append(" [particles]");
+            var audio = go.GetComponent<AudioSource>();
+            if (audio != null && audio.isPlaying) line.Append(" [sound " + audio.clip.name + "]");
+            if (go.GetComponent<GartaLin.Mover>() != null) line.Append(" at (" + go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture) + ", " + go.transform.position.y.ToString("0.0", CultureInfo.InvariantCulture) + ")");
+            var night = go.GetComponent<GartaLin.Classes.NightEffect>();
+            if (night != null) line.Append(" [night " + night.brightness.ToString("0.00", CultureInfo.InvariantCulture) + "]");
+            if (go.GetComponent<GartaLin.Classes.LightBlinkEffect>() != null) line.Append(" [light blink]");
             var scroll = go.GetComponent<ScrollRect>();
             if (scroll != null) line.Append(" [scroll " + scroll.horizontalNormalizedPosition.ToString("0.00", CultureInfo.InvariantCulture) + "]");
             return line.Length > length;

@@ -16,6 +16,7 @@ namespace Player
             Engine.RegisterScene("leaderboards", LeaderboardsScene.Build);
             for (int i = 0; i < MapScene.Levels; i++) Engine.RegisterScene("level" + i, LevelScenes.Level(i));
             Engine.RegisterScene("level1", Level1Scene.Build);
+            Engine.RegisterScene("level8", Level8Scene.Build);
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
         }

@@ -1,7 +1,7 @@
 // Stand-in for PlayMaker (HutongGames.PlayMaker and PlayMakerFSM): a plain state machine whose
 // states, actions and event transitions are set in code. An event moves it to the next state, whose
 // actions get OnEnter and then OnUpdate each frame until they finish; when all have finished the
-// machine sends itself "FINISHED".
+// machine sends itself "FINISHED". Of PlayMaker's own actions, only "Call Method" that the levels' machines use.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,6 +40,8 @@ namespace HutongGames.PlayMaker
 
     public class FsmGameObject : NamedVariable { public GameObject Value { get; set; } }
 
+    public class FsmObject : NamedVariable { public UnityEngine.Object Value { get; set; } }
+
     public abstract class FsmStateAction
     {
         internal bool finished;
@@ -55,6 +57,22 @@ namespace HutongGames.PlayMaker
         public virtual void OnUpdate() { }
 
         public void Finish() { finished = true; }
+    }
+}
+
+namespace HutongGames.PlayMaker.Actions
+{
+    /// <summary>PlayMaker's own "Call Method": calls a public method without arguments of a component in the scene.</summary>
+    public class CallMethod : FsmStateAction
+    {
+        public FsmObject behaviour = new FsmObject();
+        public FsmString methodName = new FsmString();
+
+        public override void OnEnter()
+        {
+            behaviour.Value.GetType().GetMethod(methodName.Value, Type.EmptyTypes).Invoke(behaviour.Value, null);
+            Finish();
+        }
     }
 }
 

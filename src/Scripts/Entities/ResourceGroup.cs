@@ -23,7 +23,7 @@ namespace GartaLin.Classes
             //get color sprites
             foreach (Transform tr in allTransforms)
             {
-                SpriteRenderer[] renderers = tr.GetComponentsInChildren<SpriteRenderer>()
+                SpriteRenderer[] renderers = tr.GetComponentsInChildren<SpriteRenderer>(true)
                                                     .Where(x => x.gameObject.activeSelf &&
                                                                 x.color == Color.white).ToArray();
                 spriteRenderers.AddRange(renderers);
