@@ -39,7 +39,7 @@ namespace Player
 
             var fsm = bush.gameObject.AddComponent<PlayMakerFSM>();
             fsm.AddState("wait");
-            fsm.AddState("mine", new SendMessage { gameObject = { Value = mine.gameObject }, functionName = { Value = "StartScene" } });
+            fsm.AddState("mine", new CallMethod { behaviour = { Value = mine }, methodName = { Value = "StartScene" } });
             fsm.AddTransition("wait", "ON_RESOURCE_TAKE", "mine");
 
             Player.Build.Object("exit", level.root, 9, 0.5f);

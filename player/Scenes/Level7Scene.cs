@@ -33,7 +33,7 @@ namespace Player
             var fsm = bush.gameObject.AddComponent<PlayMakerFSM>();
             fsm.AddState("wait");
             fsm.AddState("talk", new FSM_ShowDialogue { dialogue = { Value = "level_7_bush" } });
-            fsm.AddState("portal", new SendMessage { gameObject = { Value = portal.gameObject }, functionName = { Value = "StartScene" } });
+            fsm.AddState("portal", new CallMethod { behaviour = { Value = portal }, methodName = { Value = "StartScene" } });
             fsm.AddTransition("wait", "ON_RESOURCE_TAKE", "talk");
             fsm.AddTransition("talk", "DIALOGUE_CLOSED", "portal");
 
