@@ -135,10 +135,14 @@ namespace Player
             var children = new StringWriter();
             foreach (Transform child in go.transform) shown |= Print(child.gameObject, depth + 1, children);
             if (!shown) return false;
+            State(go, line);
             target.WriteLine(line);
             target.Write(children);
             return true;
         }
+
+        /// <summary>The animator's parameters (the stand-in keeps them to itself): what it is playing.</summary>
+        static readonly System.Reflection.FieldInfo AnimatorParameters = typeof(Animator).GetField("parameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
         static bool Describe(GameObject go, StringBuilder line)
         {
@@ -173,6 +177,22 @@ namespace Player
             var scroll = go.GetComponent<ScrollRect>();
             if (scroll != null) line.Append(" [scroll " + scroll.horizontalNormalizedPosition.ToString("0.00", CultureInfo.InvariantCulture) + "]");
             return line.Length > length;
+        }
+
+        /// <summary>What a shown object is doing: its animation, highlight flashes and, if it moves, where it is.</summary>
+        static void State(GameObject go, StringBuilder line)
+        {
+            var animator = go.GetComponent<Animator>();
+            var parameters = animator == null ? null : (Dictionary<string, object>)AnimatorParameters.GetValue(animator);
+            var set = parameters == null ? new string[0] : parameters.Where(p => p.Value is true || p.Value is float f && f != 0f)
+                .Select(p => p.Value is float f ? p.Key + " " + f.ToString("0.##", CultureInfo.InvariantCulture) : p.Key).ToArray();
+            if (set.Length > 0) line.Append(" [anim " + string.Join(", ", set) + "]");
+            var highlighter = go.GetComponent<Highlighter>();
+            if (highlighter != null && highlighter.flashes > 0) line.Append(" [flashes " + highlighter.flashes + "]");
+            if (go.GetComponent<GartaLin.Mover>() != null)
+            {
+                line.Append(" at " + go.transform.position.x.ToString("0.#", CultureInfo.InvariantCulture) + "," + go.transform.position.y.ToString("0.#", CultureInfo.InvariantCulture));
+            }
         }
     }
 }

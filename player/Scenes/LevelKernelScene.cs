@@ -65,7 +65,7 @@ namespace Player
             fx.originals = Effects.Select(name =>
             {
                 var effect = Player.Build.Object<FXEntity>(name, pools);
-                effect.gameObject.AddComponent<ParticleSystem>();
+                effect.gameObject.AddComponent<ParticleSystem>().loop = name == "fx-blizzard-storm";
                 effect.gameObject.SetActive(false);
                 return effect;
             }).ToArray();

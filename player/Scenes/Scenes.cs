@@ -16,6 +16,9 @@ namespace Player
             Engine.RegisterScene("leaderboards", LeaderboardsScene.Build);
             for (int i = 0; i < MapScene.Levels; i++) Engine.RegisterScene("level" + i, LevelScenes.Level(i));
             Engine.RegisterScene("level1", Level1Scene.Build);
+            Engine.RegisterScene("level4", Level4Scene.Build);
+            Engine.RegisterScene("level5", Level5Scene.Build);
+            Engine.RegisterScene("level6", Level6Scene.Build);
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
         }

@@ -45,6 +45,7 @@ namespace GartaLin.Classes
 
 		protected override bool IsHaveNextState ()
 		{
+			if (stateTransforms == null) return false;
 			return (level<stateTransforms.Length-1);
 		}
 		public override void OnUpdate ()
