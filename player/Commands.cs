@@ -144,6 +144,7 @@ namespace Player
             foreach (Transform child in go.transform) shown |= Print(child.gameObject, depth + 1, children);
             var rect = place ? go.transform as RectTransform : null;
             if (!shown && rect == null) return false;
+            State(go, line);
             if (rect != null || go.GetComponent<GartaLin.Mover>() != null || go.GetComponent<Collider2D>() != null)
             {
                 Vector2 at = rect != null ? rect.anchoredPosition : (Vector2)go.transform.position;
@@ -153,6 +154,9 @@ namespace Player
             target.Write(children);
             return true;
         }
+
+        /// <summary>The animator's parameters (the stand-in keeps them to itself): what it is playing.</summary>
+        static readonly System.Reflection.FieldInfo AnimatorParameters = typeof(Animator).GetField("parameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
         static bool Describe(GameObject go, StringBuilder line)
         {
@@ -193,6 +197,18 @@ namespace Player
             if (scroll != null) line.Append(" [scroll " + scroll.horizontalNormalizedPosition.ToString("0.00", CultureInfo.InvariantCulture) + "]");
 
             return line.Length > length;
+        }
+
+        /// <summary>What a shown object is doing: its animation and highlight flashes.</summary>
+        static void State(GameObject go, StringBuilder line)
+        {
+            var animator = go.GetComponent<Animator>();
+            var parameters = animator == null ? null : (Dictionary<string, object>)AnimatorParameters.GetValue(animator);
+            var set = parameters == null ? new string[0] : parameters.Where(p => p.Value is true || p.Value is float f && f != 0f)
+                .Select(p => p.Value is float f ? p.Key + " " + f.ToString("0.##", CultureInfo.InvariantCulture) : p.Key).ToArray();
+            if (set.Length > 0) line.Append(" [anim " + string.Join(", ", set) + "]");
+            var highlighter = go.GetComponent<Highlighter>();
+            if (highlighter != null && highlighter.flashes > 0) line.Append(" [flashes " + highlighter.flashes + "]");
         }
     }
 }

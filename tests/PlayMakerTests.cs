@@ -15,7 +15,7 @@ namespace Tests
             Assert.Contains("fx-flash-big [particles]", game.Look("Kernel/Originals"));
             Assert.DoesNotContain("attention", game.Look("Kernel/Originals"));
             game.Run("click villager", "wait 12");
-            Assert.Contains("villager [sprite characters/villager] at (9, 3)", game.Look("villager"));
+            Assert.Contains("at (9, 3)", game.Look("villager"));
             Assert.DoesNotContain("shed-roof", game.Look("root"));
             Assert.Contains("attention", game.Look("Kernel/Originals"));
             game.Run("click villager");

@@ -24,6 +24,9 @@ namespace Player
             Engine.RegisterScene("level22", Level22Scene.Build);
             Engine.RegisterScene("level25", Level25Scene.Build);
             Engine.RegisterScene("level8", Level8Scene.Build);
+            Engine.RegisterScene("level4", Level4Scene.Build);
+            Engine.RegisterScene("level5", Level5Scene.Build);
+            Engine.RegisterScene("level6", Level6Scene.Build);
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
         }
