@@ -134,6 +134,7 @@ namespace Tests
             Assert.DoesNotContain("villager", root);
             Assert.Contains("traveller [sprite characters/traveller] at (6, 2)", root);
             Assert.Contains("wagon [sprite map/wagon] at (28, -2)\n    hero-seat", root);
+            game.Run("press ui-achievements/close", "wait 1");
             Assert.Contains("header \"Level complete!\"", game.Look("ui-win-panel"));
         }
     }

@@ -22,7 +22,7 @@ namespace Tests
             var profile = UserProfileManager.GetInstance().GetCurrentProfile();
             Assert.True(profile.IsPuzzleCollected("0_9"));
             Assert.Equal(1, profile.GetCounter("PUZZLE_FOUND"));
-            game.Run("win", "wait 12");
+            game.Run("win", "wait 12", "press ui-achievements/close", "wait 0.5", "press ui-achievements/close", "wait 1");
             Assert.Contains("puzzle-piece [image ui/puzzle-piece]", game.Look("ui-win-panel"));
         }
 

@@ -26,6 +26,7 @@ namespace Tests
             Assert.Contains("at (0, 100)", game.Look("cutscene-top"));
             game.Run("wait 8");
             Assert.True(GameObject.Find("vagon").transform.position.x > 12);
+            game.Run("press ui-achievements/close", "wait 1");
             Assert.Contains("header \"Level complete!\"", game.Look("ui-win-panel"));
         }
 
@@ -59,7 +60,7 @@ namespace Tests
             Assert.Contains("at (0, 0)", game.Look("cutscene-top"));
             game.Run("wait 4");
             Assert.DoesNotContain("hero", game.Look("root"));
-            game.Run("wait 8");
+            game.Run("wait 8", "press ui-achievements/close", "wait 1");
             Assert.Contains("header \"Level complete!\"", game.Look("ui-win-panel"));
         }
 

@@ -141,7 +141,7 @@ namespace Player
             ResourcePanel(ui);
             SpellPanel(ui);
             Service<SpellService>().spellTutorialWindow = SpellTutorialWindow(ui);
-            Service<LevelTimeService>();
+            Service<LevelTimeService>().workingMode = LevelTimeService.eWorkingMode.STARS;
 
             DialoguesPanel(ui);
             Service<DialogueService>();
@@ -161,6 +161,8 @@ namespace Player
             rules.uiWinPanel = WinPanel(ui);
             rules.uiLosePanel = Player.Build.Window<UILosePanel>("ui-lose-panel", ui);
             Player.Build.Label(rules.uiLosePanel.transform, "Text", "ui.losepanel.header");
+            Player.Build.Button(rules.uiLosePanel.transform, "restart", "ui.winpanel.restart", rules.uiLosePanel.Restart);
+            Player.Build.Button(rules.uiLosePanel.transform, "map", "ui.winpanel.map", rules.uiLosePanel.ExitMap);
             AchievementsPanel(ui);
             LeaderboardsScene.LeaderboardWindow(ui);
             Player.Build.Object<ParticleSystem>("fx-fireworks-win", kernel.transform);
