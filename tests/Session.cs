@@ -52,9 +52,9 @@ namespace Tests
 
         /// <summary>
         /// A session in a level: a profile that has the level open, chosen on the map and played from
-        /// the main menu; the briefing is closed and the level started.
+        /// the main menu; the briefing is closed and the level started. Flags are set in the profile first.
         /// </summary>
-        public static Session Level(int level)
+        public static Session Level(int level, params string[] flags)
         {
             var game = new Session();
             game.Run("wait 3");
@@ -63,6 +63,7 @@ namespace Tests
             var profile = manager.GetProfile("Zed");
             manager.SelectProfile(profile);
             profile.storage["played"] = true;
+            foreach (var flag in flags) profile.storage[flag] = true;
             profile.storage[profile.MODE_PREFIX(Assets.Game.Components.UILevelMapAdvancedButton.GetLevelKey(level))] = true;
             manager.Save();
             game.Run("press main-menu/play", "wait 3", "press map/scroll/level" + level, "press map/play", "wait 4",

@@ -141,6 +141,7 @@ namespace Player
             ResourcePanel(ui);
             SpellPanel(ui);
             Service<SpellService>().spellTutorialWindow = SpellTutorialWindow(ui);
+            EquipmentPanel(ui);
             Service<LevelTimeService>();
 
             DialoguesPanel(ui);
@@ -295,6 +296,46 @@ namespace Player
             window.description = Player.Build.Text(window.transform, "description");
             Player.Build.Button(window.transform, "close", "ui.ok", window.Close);
             return window;
+        }
+
+        /// <summary>
+        /// The equipped item's badge with its hint, the button that opens the picker (its onClick wired here,
+        /// as in the scene), the picker with an item per kind, and the window of a newly unlocked item.
+        /// </summary>
+        static void EquipmentPanel(Transform ui)
+        {
+            var display = Player.Build.Ui("ui-equipment", ui).AddComponent<UIEquipmentDisplay>();
+            display.gameObject.AddComponent<CanvasGroup>();
+            display.icon = Player.Build.Image(display.transform, "icon");
+            var hint = Player.Build.Ui("hint", display.transform).transform;
+            hint.gameObject.AddComponent<CanvasGroup>();
+            Player.Build.Text(hint, "Text");
+
+            var selection = Player.Build.Window<UIEquipmentSelection>("ui-equipment-selection", ui);
+            foreach (EquipmentService.eEquipmentType type in System.Enum.GetValues(typeof(EquipmentService.eEquipmentType)))
+            {
+                if (type == EquipmentService.eEquipmentType.NONE) continue;
+                var item = Player.Build.Ui(type.ToString().ToLower(), selection.transform).AddComponent<UIEquipmentSelectableItem>();
+                item.equipmentType = type;
+                item.icon = Player.Build.Image(item.transform, "icon");
+                item.lockObjects = new[] { Player.Build.Image(item.transform, "lock", "ui/equipment-lock").gameObject };
+                item.selectedObject = Player.Build.Image(item.transform, "selected", "ui/equipment-selected").gameObject;
+                item.equipButton = Player.Build.Button(item.transform, "equip", "ui.equipment.equip", null);
+                item.description = Player.Build.Text(item.transform, "description");
+            }
+            Player.Build.Button(selection.transform, "close", "ui.close", selection.Close);
+
+            var button = Player.Build.Button<Button>(ui, "ui-equipment-button", null, selection.Show).gameObject.AddComponent<UIEquipmentDisplayButton>();
+            button.gameObject.AddComponent<CanvasGroup>();
+            button.button = button.GetComponent<Button>();
+            button.icon = Player.Build.Image(button.transform, "icon");
+
+            var unlocked = Player.Build.Window<UIEquipmentUnlockedWindow>("ui-equipment-unlocked", ui);
+            unlocked.image = Player.Build.Image(unlocked.transform, "image");
+            unlocked.header = Player.Build.Text(unlocked.transform, "header");
+            unlocked.description = Player.Build.Text(unlocked.transform, "description");
+            Player.Build.Button(unlocked.transform, "close", "ui.ok", unlocked.Close);
+            services.GetComponentInChildren<EquipmentService>().unlockedWindow = unlocked;
         }
 
         static void DialoguesPanel(Transform ui)

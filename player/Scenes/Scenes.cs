@@ -19,6 +19,8 @@ namespace Player
             Engine.RegisterScene("level2", Level2Scene.Build);
             Engine.RegisterScene("level3", Level3Scene.Build);
             Engine.RegisterScene("level9", Level9Scene.Build);
+            Engine.RegisterScene("level12", Level12Scene.Build);
+            Engine.RegisterScene("level13", Level13Scene.Build);
             for (int i = 0; i < PuzzleScene.Count; i++) Engine.RegisterScene(PuzzleScene.Name(i), PuzzleScene.Build(i));
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));

@@ -76,6 +76,8 @@ public class EquipmentService : SystemServiceMonoBehavior
 	public void SetEquipment(eEquipmentType equipmentType)
 	{
 		current = equipmentType;
+		UserProfileManager.GetInstance().GetCurrentProfile().storage["equipment_idx"] = (int)current;
+		UserProfileManager.GetInstance().Save();
 		Publish(new ChangeEquipmentEvent{equipment = current});
 	}
 
