@@ -108,7 +108,7 @@ namespace Tests
         public void HoverShowsTheHintAndOutline()
         {
             var game = Session.Level(1);
-            Assert.Contains("arrow-cmd0", game.Look("Kernel/Originals"));
+            Assert.Contains("arrow-main-building", game.Look("Kernel/Originals"));
             game.Run("hover bush");
             Assert.Contains("header \"Berry bush\"", game.Look("ui-hint"));
             Assert.Contains("outline-hint [sprite outline/medium-normal]", game.Look("Kernel/Originals"));

@@ -56,18 +56,32 @@ namespace Tests
         /// </summary>
         public static Session Level(int level, params string[] flags)
         {
+            return Level(level, eGameMode.NONE, flags);
+        }
+
+        /// <summary>A session in a level, played in the game mode.</summary>
+        public static Session Level(int level, eGameMode mode, params string[] flags)
+        {
+            var game = Map(level, mode, flags);
+            game.Run("press map/play", "wait 4", "press ui-briefing/close", "wait 1", "click ui-start-panel", "wait 1");
+            return game;
+        }
+
+        /// <summary>A session on the map with the level chosen: a profile in the game mode that has the level open.</summary>
+        public static Session Map(int level, eGameMode mode = eGameMode.NONE, params string[] flags)
+        {
             var game = new Session();
             game.Run("wait 3");
             var manager = UserProfileManager.GetInstance();
             manager.CreateProfile("Zed");
             var profile = manager.GetProfile("Zed");
             manager.SelectProfile(profile);
+            profile.SetGameMode(mode);
             profile.storage["played"] = true;
             foreach (var flag in flags) profile.storage[flag] = true;
             profile.storage[profile.MODE_PREFIX(Assets.Game.Components.UILevelMapAdvancedButton.GetLevelKey(level))] = true;
             manager.Save();
-            game.Run("press main-menu/play", "wait 3", "press map/scroll/level" + level, "press map/play", "wait 4",
-                "press ui-briefing/close", "wait 1", "click ui-start-panel", "wait 1");
+            game.Run("press main-menu/play", "wait 3", "press map/scroll/level" + level);
             return game;
         }
 

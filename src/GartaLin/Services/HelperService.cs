@@ -39,7 +39,8 @@ namespace GartaLin.Services
             dotOriginal.SetActive(false);
             this.OnEvent<ShowArrowCmd>().Subscribe(x =>
             {
-                var id = "cmd" + counter++;
+                // одна стрелка на цель: повторная команда только продлевает ее
+                var id = x.target != null ? ((Component)x.target).name : "cmd" + counter++;
                 if (x.target != null)
                 {
                     ShowArrow(id, x.target);
