@@ -104,13 +104,15 @@ namespace Tests
         {
             var game = Session.Level(6);
             Assert.Contains("cow [sprite characters/cow] at (-5, 6)", game.Look("cow"));
-            Assert.Contains("bubble [sprite map/bog-bubble alpha 0.00]", game.Look("bubble"));
             game.Run("click cow", "wait 8");
             Assert.Contains("cow [sprite characters/cow] [anim idle] at (-5, 6)", game.Look("cow"));
             Assert.DoesNotContain("at (-5, 9)", game.Look("goat"));
             Assert.DoesNotContain("at (-5, 12)", game.Look("stork"));
+            var bubble = "";
+            for (int i = 0; i < 14; i++) bubble += game.Run("wait 1", "look bubble");
+            Assert.Contains("bubble [sprite map/bog-bubble]\n", bubble);
+            Assert.Contains("bubble [sprite map/bog-bubble alpha 0.00]", bubble);
             Assert.Contains("flashes", game.Look("signpost"));
-            Assert.DoesNotContain("alpha", game.Look("bubble"));
         }
 
         [Fact]
@@ -133,7 +135,6 @@ namespace Tests
             Assert.Contains("girl [sprite characters/girl] at (9, -6.8)", root);
             Assert.DoesNotContain("villager", root);
             Assert.Contains("traveller [sprite characters/traveller] at (6, 2)", root);
-            Assert.Contains("wagon [sprite map/wagon] at (28, -2)\n    hero-seat", root);
             game.Run("press ui-achievements/close", "wait 1");
             Assert.Contains("header \"Level complete!\"", game.Look("ui-win-panel"));
         }

@@ -2,17 +2,16 @@ using GartaLin;
 using GartaLin.Classes;
 using GartaLin.Classes.Animals;
 using GartaLin.Components;
-using GartaLin.Cutscenes;
 using UnityEngine;
 
 namespace Player
 {
     /// <summary>
-    /// "level6", the village: three workers and the hero's tent on the main road, and the villagers who go their own ways on
+    /// "level6", the village: three workers on the main road, and the villagers who go their own ways on
     /// their own paths: a digger who clears a boulder by himself, a helper who waits by a rock for the bell, a girl who
     /// fetches a basket behind that rock, a hen that runs to the coop once her cage is open, a ghost that patrols until
     /// the lantern is taken, a villager who builds a bridge when the well is worked, and a traveller who comes home once
-    /// the dead wood is off the road (the level's goal). Then the hero boards the wagon and it drives off. Around them
+    /// the dead wood is off the road (the level's goal). Around them
     /// a cow, a goat, a stork, a bubbling bog and a signpost that catches the eye.
     /// </summary>
     public static class Level6Scene
@@ -31,7 +30,6 @@ namespace Player
             level.Point("p6", 18, 0, p5);
 
             level.House<MainBuilding>("main-building", "house", -2, 0, 3, LevelBuilder.Worker("worker", WorkerEntity.eWorkerType.WORKER), 2, 0);
-            level.House<LivingBuilding>("tent", "tent", -2, 2.5f, 1, LevelBuilder.Worker("hero", WorkerEntity.eWorkerType.MAINHERO), 2, -0.5f);
 
             var bell = Thing("village-bell", 3, -1.5f, 0, 0.8f);
             var cage = Thing("cage", 6, -1.5f, 0, 0.8f);
@@ -86,22 +84,10 @@ namespace Player
             villager.exitTarget = Mark("village", 13, 3);
             villager.useGatheringAnimation = true;
 
-            // the traveller comes home when the dead wood is off the road; then the hero takes the wagon
+            // the traveller comes home when the dead wood is off the road
             var traveller = Character<CharacterPathFollower>("traveller", 18, 0);
             traveller.targets = new[] { Mark("inn", 6, 2) };
             traveller.questEventOnFinish = "traveller_home";
-            Mark("exit", 16.5f, -1);
-            var r0 = level.Point("r0", 20, -2);
-            level.Point("r1", 28, -2, r0);
-            var wagon = level.Entity<TestVagon>("wagon", "wagon", 20, -2);
-            LevelBuilder.Sprite(wagon, "map/wagon");
-            wagon.gameObject.AddComponent<Mover3D>().speed = 4;
-            wagon.alicia = new[] { Mark("hero-seat", 0, 0.5f, wagon.transform) };
-            wagon.worker = new[] { Mark("worker-seat", 0.5f, 0.5f, wagon.transform) };
-            wagon.alicia[0].SetActive(false);
-            wagon.worker[0].SetActive(false);
-            wagon.target = Mark("station", 28, -2);
-            Player.Build.Object<Cutscene25>("cutscene").vagon = wagon.gameObject;
 
             // creatures and sights
             Character<BaseAnimal>("cow", -5, 6);
