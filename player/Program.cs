@@ -10,6 +10,7 @@ namespace Player
         public static int Main(string[] args)
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+            if (Array.IndexOf(args, "--editor") >= 0) Editor();
             Scenes.Register();
             Engine.LoadSceneNow("init");
             var commands = new Commands(Console.Out);
@@ -19,6 +20,14 @@ namespace Player
                 commands.Run(line);
             }
             return 0;
+        }
+
+        /// <summary>The editor's part: Application.isEditor, and the folders beside the game's folder where the debug records go.</summary>
+        public static void Editor()
+        {
+            Application.isEditor = true;
+            Directory.CreateDirectory(PathUtils.GetPath("../Rec"));
+            Directory.CreateDirectory(PathUtils.GetPath("../Guides"));
         }
     }
 }

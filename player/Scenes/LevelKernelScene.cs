@@ -53,7 +53,12 @@ namespace Player
             Service<StartHighlightService>();
             Service<EquipmentService>().sprites = System.Enum.GetNames(typeof(EquipmentService.eEquipmentType)).Select(n => Player.Build.Sprite("equipment/" + n.ToLower())).ToArray();
             Service<BotService>();
-            Service<DebugService>();
+            var debug = Service<DebugService>();
+            debug.statusText = Player.Build.Text(ui, "debug-status");
+            debug.guideEditor = Player.Build.Ui("guide-editor", ui);
+            debug.guideRect = Player.Build.Image(debug.guideEditor.transform, "guide-rect", "ui/guide-rect").gameObject;
+            debug.guideRect.SetActive(false);
+            debug.guideEditor.SetActive(false);
             var storm = Service<StormService>();
             storm.gameObject.AddComponent<PlayMakerFSM>();
 

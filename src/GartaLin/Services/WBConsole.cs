@@ -110,11 +110,7 @@ namespace GartaLin.Services
                     : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
                 Invoke(method, instance, values);
             }
-            catch (FormatException e)
-            {
-                LogError(e.Message);
-            }
-            catch (ArgumentException e)
+            catch (Exception e)
             {
                 LogError(e.Message);
             }
