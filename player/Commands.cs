@@ -158,6 +158,9 @@ namespace Player
         /// <summary>The animator's parameters (the stand-in keeps them to itself): what it is playing.</summary>
         static readonly System.Reflection.FieldInfo AnimatorParameters = typeof(Animator).GetField("parameters", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
+        /// <summary>A material's shader values (the stand-in keeps them to itself): a tree's sway, an image's flash.</summary>
+        static readonly System.Reflection.FieldInfo MaterialFloats = typeof(Material).GetField("floats", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
         static bool Describe(GameObject go, StringBuilder line)
         {
             int length = line.Length;
@@ -176,9 +179,11 @@ namespace Player
             var image = go.GetComponent<Image>();
             if (image != null && image.enabled)
             {
-                line.Append(" [image" + (image.sprite != null ? " " + image.sprite.name : ""));
+                line.Append(" [image" + (image.sprite == null ? "" : !string.IsNullOrEmpty(image.sprite.name) ? " " + image.sprite.name
+                    : image.sprite.texture != null ? " " + image.sprite.texture.width + "x" + image.sprite.texture.height : ""));
                 if (image.fillAmount < 1f) line.Append(" fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
                 if (image.color.a < 1f) line.Append(" alpha " + Mathf.Max(0f, image.color.a).ToString("0.00", CultureInfo.InvariantCulture));
+                if (image.material != null) foreach (var f in (Dictionary<string, float>)MaterialFloats.GetValue(image.material)) if (f.Value != 0f) line.Append(" " + f.Key + " " + f.Value.ToString("0.00", CultureInfo.InvariantCulture));
                 line.Append("]");
             }
             var sprite = go.GetComponent<SpriteRenderer>();
@@ -189,7 +194,9 @@ namespace Player
             var particles = go.GetComponent<ParticleSystem>();
             if (particles != null && particles.isPlaying) line.Append(" [particles]");
             var audio = go.GetComponent<AudioSource>();
-            if (audio != null && audio.isPlaying) line.Append(" [sound " + audio.clip.name + "]");
+            if (audio != null && audio.isPlaying) line.Append(" [sound " + audio.clip.name + (audio.volume <= 0f ? " muted" : "") + "]");
+            var fitter = go.GetComponent<AspectRatioFitter>();
+            if (fitter != null) line.Append(" [aspect " + fitter.aspectRatio.ToString("0.00", CultureInfo.InvariantCulture) + "]");
             var night = go.GetComponent<GartaLin.Classes.NightEffect>();
             if (night != null) line.Append(" [night " + night.brightness.ToString("0.00", CultureInfo.InvariantCulture) + "]");
             if (go.GetComponent<GartaLin.Classes.LightBlinkEffect>() != null) line.Append(" [light blink]");

@@ -6,12 +6,15 @@ namespace Player
 {
     public static class Program
     {
-        /// <summary>Loads "init", then runs each typed command until the input ends or the game quits.</summary>
+        /// <summary>
+        /// Loads the scene named by the first argument that is not an option ("splash": the game as built,
+        /// from its splash), or "init", then runs each typed command until the input ends or the game quits.
+        /// </summary>
         public static int Main(string[] args)
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             Scenes.Register();
-            Engine.LoadSceneNow("init");
+            Engine.LoadSceneNow(Array.Find(args, a => !a.StartsWith("--")) ?? "init");
             var commands = new Commands(Console.Out);
             string line;
             while (!Application.quitRequested && (line = Console.ReadLine()) != null)

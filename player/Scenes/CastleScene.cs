@@ -31,6 +31,7 @@ namespace Player
             }
             MapScene.MapHint(canvas);
             MainMenuScene.PromptWindow(canvas);
+            Presentation.Castle(canvas);
         }
     }
 }

@@ -32,9 +32,10 @@ namespace Player
             var sound = Player.Build.Object<SoundManager>("sound-manager");
             sound.original = Player.Build.Object<AudioPoolable>("sound", sound.transform);
             sound.original.gameObject.AddComponent<AudioSource>();
-            sound.sfxMixer = new AudioMixerGroup { name = "SFX" };
-            sound.musicMixer = new AudioMixerGroup { name = "Music" };
-            sound.testMixer = new AudioMixerGroup { name = "Test" };
+            var mixer = new AudioMixer { name = "Mixer" };
+            sound.sfxMixer = new AudioMixerGroup { name = "SFX", audioMixer = mixer };
+            sound.musicMixer = new AudioMixerGroup { name = "Music", audioMixer = mixer };
+            sound.testMixer = new AudioMixerGroup { name = "Test", audioMixer = mixer };
             sound._clips = Player.Build.Clips(Sounds);
         }
     }

@@ -43,6 +43,7 @@ namespace Player
             LevelBuilder.Sprite(gold, "map/gold");
             gold.fxFinished = "fx-done";
             gold.starCount = 0;
+            Presentation.Shine(12, -1);
 
             var coin = level.Entity<ResourceMapEntityFlying>("coin", "coin", 1.5f, -1, 0, 0.8f);
             LevelBuilder.Sprite(coin, "map/coin");

@@ -231,7 +231,7 @@ namespace Player
             Player.Build.Object<ParticleSystem>("appear_particles", freeze.transform);
             Player.Build.Object<ParticleSystem>("disappear_particles", freeze.transform);
             var daytime = Player.Build.Ui("ui-daytime", ui).transform;
-            Player.Build.Image(daytime, "fill", "ui/daytime-fill").gameObject.AddComponent<UIImageFlash>();
+            Player.Build.Ui("fill", daytime).AddComponent<UIImageFlash>().sprite = Player.Build.Sprite("ui/daytime-fill");
         }
 
         static void GoalsPanel(Transform ui)

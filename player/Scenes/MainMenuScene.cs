@@ -37,6 +37,7 @@ namespace Player
             WallpapersWindow(canvas);
             MessageWindow(canvas);
             PromptWindow(canvas);
+            Presentation.Menu(canvas);
         }
 
         /// <summary>Puts the buttons one under another.</summary>

@@ -47,6 +47,7 @@ namespace Player
                 Player.Build.Image(achievements, id, "map/" + id).gameObject.AddComponent<UIGlobalMapAchievement>().achievementId = id;
             }
             MapHint(t);
+            Presentation.Map(t);
         }
 
         public static readonly string[] Achievements = { "achievement_spell_0", "achievement_level_gold", "achievement_puzzle" };

@@ -31,6 +31,7 @@ namespace Player
             Engine.RegisterScene("level6", Level6Scene.Build);
             Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
             for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
+            Engine.RegisterScene("splash", Presentation.Splash);
         }
     }
 }

@@ -365,11 +365,39 @@ namespace UnityEngine
         public void Stop() { playing = false; }
     }
 
-    /// <summary>Fetches for real over http(s) and file: URLs, in the background.</summary>
+    /// <summary>
+    /// Fetches for real over http(s) and file: URLs, in the background. A host named in the environment
+    /// variable WWW_HOSTS ("host=address[:port]", several split by ';') is reached at that address instead.
+    /// </summary>
     public class WWW : IDisposable
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { ConnectCallback = Connect }) { Timeout = TimeSpan.FromSeconds(10) };
         readonly System.Threading.Tasks.Task<byte[]> fetch;
+
+        static async System.Threading.Tasks.ValueTask<Stream> Connect(SocketsHttpConnectionContext context, System.Threading.CancellationToken token)
+        {
+            string host = context.DnsEndPoint.Host;
+            int port = context.DnsEndPoint.Port;
+            foreach (var entry in (Environment.GetEnvironmentVariable("WWW_HOSTS") ?? "").Split(';'))
+            {
+                var pair = entry.Split('=');
+                if (pair.Length != 2 || pair[0].Trim() != context.DnsEndPoint.Host) continue;
+                var to = pair[1].Trim().Split(':');
+                host = to[0];
+                if (to.Length > 1) port = int.Parse(to[1]);
+            }
+            var socket = new System.Net.Sockets.Socket(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp) { NoDelay = true };
+            try
+            {
+                await socket.ConnectAsync(host, port, token);
+                return new System.Net.Sockets.NetworkStream(socket, true);
+            }
+            catch
+            {
+                socket.Dispose();
+                throw;
+            }
+        }
 
         public WWW(string url)
         {

@@ -19,6 +19,14 @@ namespace GartaLin.Classes
             return source;
         }
 
+        /// <summary>
+        /// Взят из пула: звук на полной громкости (SoundManager.Toggle(false) мог заглушить его на паузе).
+        /// </summary>
+        private void OnPoolFetch()
+        {
+            GetSource().volume = 1f;
+        }
+
         public void Stop()
         {
             pausedTime = -1f;

@@ -20,7 +20,7 @@ public class PromoLoadedEvent
 {
 }
 
-public class PromoService : MonoBehaviour 
+public class PromoService : uFrame.Kernel.uFrameComponent 
 {
 	public static PromoService instance;
 	public bool isReady = false;
@@ -203,6 +203,12 @@ public class PromoService : MonoBehaviour
 		}
 		
 		this.Publish(new PromoLoadedEvent());
+	}
+
+	// Nothing is loaded before the feed: promo2.xml is the only list the game reads
+	private IEnumerator LoadAdXml()
+	{
+		yield break;
 	}
 
 	private string GetAssetPath()
