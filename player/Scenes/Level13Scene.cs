@@ -31,19 +31,8 @@ namespace Player
             LevelBuilder.Sprite(dog, "map/dog");
             dog.producePoint = new Vector3(1, 0, 0);
 
-            var alchemist = level.Entity<AlchemyBuilding>("alchemist", "alchemist", 8, 1.5f, 0, -1.5f);
-            LevelBuilder.States(alchemist, "buildings/alchemist-0", "buildings/alchemist-1", "buildings/alchemist-2");
+            var alchemist = level.Alchemist(8, 1.5f, -1.5f, 9.5f);
             alchemist.level = 1;
-            alchemist.price = "FOOD:2";
-            alchemist.produceResource = Resource.eType.GOLD;
-            alchemist.buttonHeader = "alchemist.order";
-            alchemist.icon = Player.Build.Sprite("Icons/SimpleResources/gold");
-            alchemist.fxProgress = "fx-work";
-            var foundation = level.Entity<Foundation>("alchemist-foundation", "foundation", 9.5f, -1.5f);
-            foundation.tag = "Foundation";
-            Object.Destroy(foundation.GetComponent<BoxCollider2D>());
-            LevelBuilder.Sprite(foundation, "map/foundation");
-            Player.Build.Object("progress", foundation.transform);
 
             var bomb = level.Entity<BombEntity>("bomb", "barrel-bomb", 8, -1.5f, 0, 1.5f);
             LevelBuilder.States(bomb, "map/bomb", "map/bomb-exploded");

@@ -31,18 +31,7 @@ namespace Player
             var storage = level.Entity<StorageBuilding>("storage", "storage", 8, 1.5f, 0, -1.3f);
             LevelBuilder.States(storage, "buildings/storage-0", "buildings/storage-1", "buildings/storage-2");
 
-            var alchemist = level.Entity<AlchemyBuilding>("alchemist", "alchemist", 12, 1.5f, 0, -1.3f);
-            LevelBuilder.States(alchemist, "buildings/alchemist-0", "buildings/alchemist-1", "buildings/alchemist-2");
-            alchemist.price = "FOOD:2";
-            alchemist.produceResource = Resource.eType.GOLD;
-            alchemist.buttonHeader = "alchemist.order";
-            alchemist.icon = Player.Build.Sprite("Icons/SimpleResources/gold");
-            alchemist.fxProgress = "fx-work";
-            var foundation = level.Entity<Foundation>("alchemist-foundation", "foundation", 13.5f, -1.5f);
-            foundation.tag = "Foundation";
-            Object.Destroy(foundation.GetComponent<BoxCollider2D>());
-            LevelBuilder.Sprite(foundation, "map/foundation");
-            Player.Build.Object("progress", foundation.transform);
+            level.Alchemist(12, 1.5f, -1.3f, 13.5f);
 
             var radio = level.Entity<RadioTower>("radio", "radio", 4, -5.5f, 0, 1.3f);
             LevelBuilder.States(radio, "buildings/radio-0", "buildings/radio-1", "buildings/radio-2");

@@ -92,6 +92,24 @@ namespace Player
             return house;
         }
 
+        /// <summary>An alchemist that makes gold for two food, and the foundation (at foundationX) its gold lands on.</summary>
+        public AlchemyBuilding Alchemist(float x, float y, float entryY, float foundationX)
+        {
+            var alchemist = Entity<AlchemyBuilding>("alchemist", "alchemist", x, y, 0, entryY);
+            States(alchemist, "buildings/alchemist-0", "buildings/alchemist-1", "buildings/alchemist-2");
+            alchemist.price = "FOOD:2";
+            alchemist.produceResource = Resource.eType.GOLD;
+            alchemist.buttonHeader = "alchemist.order";
+            alchemist.icon = Build.Sprite("Icons/SimpleResources/gold");
+            alchemist.fxProgress = "fx-work";
+            var foundation = Entity<Foundation>("alchemist-foundation", "foundation", foundationX, -1.5f);
+            foundation.tag = "Foundation";
+            Object.Destroy(foundation.GetComponent<BoxCollider2D>());
+            Sprite(foundation, "map/foundation");
+            Build.Object("progress", foundation.transform);
+            return alchemist;
+        }
+
         /// <summary>The object blocks the road at these points until its task takes it off the road.</summary>
         public static void Blocks(Component blocker, params PathPoint[] points)
         {
