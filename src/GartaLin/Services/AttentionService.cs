@@ -55,12 +55,7 @@ namespace GartaLin.Services
 
         private void Hide(IHintable target)
         {
-            var mark = marks.Find(x => x.target == target);
-            if (mark != null)
-            {
-                marks.Remove(mark);
-                poolService.Release(mark);
-            }
+            poolService.ReleaseFirst(marks, x => x.target == target);
         }
     }
 }

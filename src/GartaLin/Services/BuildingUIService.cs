@@ -60,15 +60,7 @@ namespace GartaLin.Services
                 entity.UpdateButtonsAviability();
                 alchemy.Add(entity);
             });
-            this.OnEvent<HideUIAlchemyCmd>().Subscribe(x =>
-            {
-                var entity = alchemy.Find(e => e.target == x.target);
-                if (entity != null)
-                {
-                    alchemy.Remove(entity);
-                    poolService.Release(entity);
-                }
-            });
+            this.OnEvent<HideUIAlchemyCmd>().Subscribe(x => poolService.ReleaseFirst(alchemy, e => e.target == x.target));
             this.OnEvent<ShowUIRadioCmd>().Subscribe(x =>
             {
                 if (radio.Exists(e => e.target == x.target))
@@ -80,15 +72,7 @@ namespace GartaLin.Services
                 entity.transform.position = x.target.GetProgressBarPosition();
                 radio.Add(entity);
             });
-            this.OnEvent<HideUIRadioCmd>().Subscribe(x =>
-            {
-                var entity = radio.Find(e => e.target == x.target);
-                if (entity != null)
-                {
-                    radio.Remove(entity);
-                    poolService.Release(entity);
-                }
-            });
+            this.OnEvent<HideUIRadioCmd>().Subscribe(x => poolService.ReleaseFirst(radio, e => e.target == x.target));
             this.OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Unloaded).Subscribe(x =>
             {
                 alchemy.Clear();

@@ -69,12 +69,7 @@ namespace GartaLin.Services
 
         public void Hide(IHintable target)
         {
-            var bar = bars.Find(x => x.target == target);
-            if (bar != null)
-            {
-                bars.Remove(bar);
-                poolService.Release(bar);
-            }
+            poolService.ReleaseFirst(bars, x => x.target == target);
         }
     }
 }

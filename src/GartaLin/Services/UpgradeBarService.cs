@@ -55,15 +55,7 @@ namespace GartaLin.Services
                     bar.UpdateProgress(x.progress);
                 }
             });
-            this.OnEvent<HideUpgradeBarCmd>().Subscribe(x =>
-            {
-                var bar = bars.Find(b => b.target == x.target);
-                if (bar != null)
-                {
-                    bars.Remove(bar);
-                    poolService.Release(bar);
-                }
-            });
+            this.OnEvent<HideUpgradeBarCmd>().Subscribe(x => poolService.ReleaseFirst(bars, b => b.target == x.target));
             this.OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Unloaded).Subscribe(x => bars.Clear());
         }
     }
