@@ -21,6 +21,13 @@ namespace GartaLin
 
         public IniSectionAccessor GetSection(string table, string key)
         {
+            var data = GetTable(table);
+            return new IniSectionAccessor(data.Sections.ContainsSection(key) ? data.Sections[key] : new KeyDataCollection());
+        }
+
+        /// <summary>Вся таблица (файл читается один раз; нет файла - пустая таблица).</summary>
+        public IniData GetTable(string table)
+        {
             IniData data;
             if (!tables.TryGetValue(table, out data))
             {
@@ -28,7 +35,7 @@ namespace GartaLin
                 data = File.Exists(file) ? new FileIniDataParser().ReadFile(file) : new IniData();
                 tables[table] = data;
             }
-            return new IniSectionAccessor(data.Sections.ContainsSection(key) ? data.Sections[key] : new KeyDataCollection());
+            return data;
         }
     }
 }

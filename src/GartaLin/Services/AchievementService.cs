@@ -1,6 +1,4 @@
-using System.IO;
 using GartaLin.Classes;
-using IniParser;
 using uFrame.Kernel;
 using UniRx;
 
@@ -30,12 +28,7 @@ namespace GartaLin.Services
             {
                 var profile = UserProfileManager.GetInstance().GetCurrentProfile();
                 profile.IncreaseCounter(x.ev, x.count);
-                var file = PathUtils.GetPath("config/achievements.ini");
-                if (!File.Exists(file))
-                {
-                    return;
-                }
-                foreach (var section in new FileIniDataParser().ReadFile(file).Sections)
+                foreach (var section in ConfigDatabase.instance.GetTable("achievements").Sections)
                 {
                     if (section.Keys["event"] == x.ev && !profile.IsAchievementUnlocked(section.SectionName)
                         && profile.GetCounter(x.ev) >= int.Parse(section.Keys["count"] ?? "1"))
