@@ -74,6 +74,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AComicGoesOnToTheMapAndIsNotShownAgain()
+        {
+            var game = WithProfile();
+            game.Run("press main-menu/play", "wait 3", "press map/scroll/level0", "press map/play", "wait 3");
+            Assert.Contains("[comics1]", game.Look());
+            game.Run("press comics1/next", "wait 3");
+            Assert.Contains("[map_ce]", game.Look());
+
+            var restarted = new Session(game.Saves);
+            restarted.Run("wait 3", "press main-menu/play", "wait 3", "press map/scroll/level0", "press map/play", "wait 3");
+            Assert.Contains("[level0]", restarted.Look());
+        }
+
+        [Fact]
         public void CastlePartsAreBoughtWithStarsAndStayBuilt()
         {
             var game = WithProfile(Stars(0, 3), Stars(1, 3), Stars(2, 1));

@@ -32,6 +32,7 @@ namespace Player
             MapScene.MapHint(canvas);
             MainMenuScene.PromptWindow(canvas);
             Presentation.Castle(canvas);
+            PlainScenes.MapButton(canvas);
         }
     }
 }

@@ -14,6 +14,7 @@ namespace Player
             var canvas = Player.Build.Ui("leaderboards-ui", null, 1280, 800).transform;
             var window = LeaderboardWindow(canvas);
             Player.Build.Button(canvas, "show", "ui.leaderboard.show", window.Show);
+            PlainScenes.MapButton(canvas);
         }
 
         /// <summary>The five-row table of names, times and scores.</summary>

@@ -29,8 +29,8 @@ namespace Player
             Engine.RegisterScene("level4", Level4Scene.Build);
             Engine.RegisterScene("level5", Level5Scene.Build);
             Engine.RegisterScene("level6", Level6Scene.Build);
-            Engine.RegisterScene("titles", PlainScenes.Picture("titles"));
-            for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Picture("comics" + i));
+            Engine.RegisterScene("titles", PlainScenes.Titles);
+            for (int i = 1; i <= 7; i++) Engine.RegisterScene("comics" + i, PlainScenes.Comics(i));
             Engine.RegisterScene("splash", Presentation.Splash);
         }
     }
