@@ -20,16 +20,24 @@ namespace Tests
         }
 
         [Fact]
-        public void TheRavenLandsOnTheBerriesAndAClickHitsIt()
+        public void TheRavenStealsTheBerriesUnlessItIsHitOftenEnough()
         {
             var game = Session.Level(4);
-            game.Run("wait 11");
+            game.Run("wait 10.5");
             Assert.Contains("raven at (4, -1.5)\n  raven-land", game.Look("raven"));
             game.Run("hover berries");
             Assert.DoesNotContain("Berry bush", game.Look("ui-hint"));
-            game.Run("click raven");
+            game.Run("wait 7");
+            Assert.Contains("berries-empty [sprite map/berries-empty]", game.Look("berries"));
+            Assert.Contains("raven-fly", game.Look("raven"));
+
+            game = Session.Level(4);
+            game.Run("wait 12", "click raven");
             Assert.Contains("raven-hit [sprite characters/raven-hit]", game.Look("raven"));
             Assert.Contains("fx-feathers [particles]", game.Look("Kernel/Originals"));
+            game.Run("wait 1.5", "click raven", "wait 2");
+            Assert.Contains("raven-fly", game.Look("raven"));
+            Assert.Contains("berries [sprite map/berries]", game.Look("berries"));
         }
 
         [Fact]

@@ -42,10 +42,10 @@ namespace Player
 
             var raven = level.Entity<RavenBird>("raven", "raven", 0, 6);
             raven.flyAnimator = Part(raven, "raven-fly");
-            raven.flyToMainAnimator = Part(raven, "raven-land");
+            raven.flyToMainAnimator = Part(raven, "raven-land", "fly_to_main");
             raven.stealAnimator = Part(raven, "raven-steal");
-            raven.hitAnimator = Part(raven, "raven-hit");
-            raven.mainToAnimator = Part(raven, "raven-takeoff");
+            raven.hitAnimator = Part(raven, "raven-hit", "hit");
+            raven.mainToAnimator = Part(raven, "raven-takeoff", "main_to_fly");
             raven.min_idle_time = 12;
             raven.max_idle_time = 15;
             raven.min_wait_time = 8;
@@ -63,14 +63,24 @@ namespace Player
             bomb.fxRestore = "fx-flash-big";
         }
 
-        /// <summary>One of the raven's looks: a sprite with its animator, whose clips' events its handler passes to the raven.</summary>
-        static Animator Part(RavenBird raven, string name)
+        /// <summary>
+        /// One of the raven's looks: a sprite with its animator, whose clip ends with the event (if any) that its
+        /// handler passes to the raven.
+        /// </summary>
+        static Animator Part(RavenBird raven, string name, string animEvent = null)
         {
             var part = Player.Build.Object<SpriteRenderer>(name, raven.transform);
             part.sprite = Player.Build.Sprite("characters/" + name);
             part.gameObject.AddComponent<RavenAnimationHandler>().parrent = raven.gameObject;
             part.gameObject.SetActive(false);
-            return part.gameObject.AddComponent<Animator>();
+            var animator = part.gameObject.AddComponent<Animator>();
+            if (animEvent != null)
+            {
+                var clip = new AnimationClip { name = name };
+                clip.AddEvent(new AnimationEvent { time = 1f, functionName = "SendAnimEvent", stringParameter = animEvent });
+                animator.clips[""] = clip;
+            }
+            return animator;
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine: the player loop. It keeps the objects of the loaded scenes, calls the
 // callbacks that Unity calls by name (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy),
-// runs coroutines, destroys at the end of a frame and loads scenes through the builders that the host
-// program registers for each scene name. Time runs on a fixed step of game time.
+// plays the animators' clips, runs coroutines, destroys at the end of a frame and loads scenes through the
+// builders that the host program registers for each scene name. Time runs on a fixed step of game time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -116,6 +116,7 @@ namespace UnityEngine
         {
             var all = root.GetComponentsInChildren<MonoBehaviour>(false);
             foreach (var behaviour in all) Awaken(behaviour);
+            foreach (var animator in root.GetComponentsInChildren<Animator>(false)) animator.Enter(animator.state);
         }
 
         internal static void Awaken(Component component)
@@ -187,6 +188,7 @@ namespace UnityEngine
                 if (result is IEnumerator routine && Running(b)) b.StartCoroutine(routine);
             }
             foreach (var b in behaviours) if (b.started && Running(b)) Invoke(b, "Update");
+            foreach (var animator in FindAll<Animator>().ToList()) if (animator.enabled) animator.Tick();
             foreach (var b in behaviours) foreach (var c in b.coroutines.ToList()) c.Step(false);
             foreach (var b in behaviours) if (b.started && Running(b)) Invoke(b, "LateUpdate");
             foreach (var b in behaviours) foreach (var c in b.coroutines.ToList()) c.Step(true);

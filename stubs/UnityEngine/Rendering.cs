@@ -185,11 +185,33 @@ namespace UnityEngine
         public bool IsTag(string tag) { return state != null && state.IndexOf(tag, StringComparison.OrdinalIgnoreCase) >= 0; }
     }
 
-    /// <summary>Keeps the parameters and the current state; a state lasts one second of game time.</summary>
+    /// <summary>A clip's event, as Unity's: at a time (seconds) into the clip, the named method is called with the string.</summary>
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter;
+    }
+
+    /// <summary>A clip: only its events.</summary>
+    public class AnimationClip : Object
+    {
+        internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+
+        public void AddEvent(AnimationEvent evt) { events.Add(evt); }
+    }
+
+    /// <summary>
+    /// Keeps the parameters and the current state; a state lasts one second of game time and starts again when
+    /// the animator's object is activated. The events of a state's clip are sent to the object's components.
+    /// </summary>
     public class Animator : Behaviour
     {
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         [NonSerialized] float stateStart;
+        [NonSerialized] float clipTime;
+        /// <summary>The states' clips by state name ("" the state it starts in).</summary>
+        public readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
         public float speed = 1f;
         public string state = "";
         public float[] layerWeights = { 1f };
@@ -231,10 +253,23 @@ namespace UnityEngine
             return new AnimatorStateInfo { state = state, normalizedTime = (Time.time - stateStart) * speed };
         }
 
-        void Enter(string stateName)
+        internal void Enter(string stateName)
         {
             state = stateName;
             stateStart = Time.time;
+            clipTime = 0;
+        }
+
+        /// <summary>One frame of the state's clip: the events that it passes are called.</summary>
+        internal void Tick()
+        {
+            float last = clipTime;
+            clipTime += Time.deltaTime * speed;
+            if (!clips.TryGetValue(state, out var clip)) return;
+            foreach (var e in clip.events)
+            {
+                if (e.time >= last && e.time < clipTime) gameObject.SendMessage(e.functionName, e.stringParameter, SendMessageOptions.DontRequireReceiver);
+            }
         }
     }
 
