@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Level 1: ordering work on map objects, and what the workers do with it.</summary>
+    /// <summary>Levels 1 and 9: ordering work on map objects, and what the workers do with it.</summary>
     public class LevelWorkTests
     {
         [Fact]
@@ -68,6 +68,29 @@ namespace Tests
             game.Run("click log", "wait 15");
             Assert.Equal("2", game.Count("gold"));
             Assert.DoesNotContain("log", game.Look("root"));
+        }
+
+        [Fact]
+        public void TheInteractButtonOrdersTheWorkAndShowsWhenItCannot()
+        {
+            var game = Session.Level(9);
+            const string button = "Kernel/UICanvas/interact-button(Clone)";
+            Assert.Contains("interact-button(Clone) [button] [image ui/interact] at (9, -1.5)", game.Look(button));
+            game.Run("press " + button);
+            Assert.Contains("[button, disabled] [image ui/interact-disabled]", game.Look(button));
+            Assert.Contains("task-marker", game.Look("Kernel/Originals"));
+        }
+
+        [Fact]
+        public void AWorkerRidesTheBoatAcrossTheRiverAndBack()
+        {
+            var game = Session.Level(9);
+            game.Run("click fish", "wait 1.2");
+            Assert.Contains("\n  worker(Clone)", game.Look("boat"));
+            game.Run("wait 2.5");
+            Assert.Contains("worker(Clone) [sprite characters/worker] [anim action] at (9,", game.Look("root"));
+            game.Run("wait 7");
+            Assert.Equal("2", game.Count("food"));
         }
 
         [Fact]

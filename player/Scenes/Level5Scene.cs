@@ -47,6 +47,7 @@ namespace Player
             wolf.gameObject.AddComponent<Animator>();
             wolf.gameObject.AddComponent<Mover>().speed = 3;
             wolf.target = fish.gameObject;
+            wolf.isEnabled = false;
             wolf.waitTimeMin = 10;
             wolf.waitTimeMax = 12;
             wolf.gameObject.AddComponent<ScaryCollider>().radius = 1.2f;

@@ -65,6 +65,7 @@ namespace Player
             var markers = Service<TaskMarkerService>();
             markers.original = Marker<TaskMarkerEntity>("task-marker", pools);
             markers.originalError = Marker<TaskMarkerNoEntity>("task-marker-no", pools);
+            markers.originalError.GetComponent<SpriteRenderer>().sprite = Player.Build.Sprite("ui/task-marker-no");
 
             var fx = Service<FXService>();
             fx.originals = Effects.Select(name =>
@@ -139,6 +140,7 @@ namespace Player
 
             var interact = Service<InteractButtonService>();
             interact.original = Player.Build.Button<Button>(ui, "interact-button", null, null).gameObject.AddComponent<UIInteractButton>();
+            interact.original.states = new[] { Player.Build.Sprite("ui/interact"), Player.Build.Sprite("ui/interact-disabled") };
 
             TimePanel(ui);
             GoalsPanel(ui);

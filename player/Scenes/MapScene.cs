@@ -39,7 +39,10 @@ namespace Player
             map.rollRightButton = Player.Build.Button<UIRollButton>(t, "roll-right", null, null);
             Player.Build.Button(t, "play", "ui.map.play", map.Play);
             Player.Build.Button(t, "mainmenu", "ui.map.mainmenu", map.MainMenu);
-            Player.Build.Button(t, "castle", "ui.map.castle", map.Castle);
+            var castle = Player.Build.Button(t, "castle", "ui.map.castle", map.Castle).gameObject.AddComponent<UIHintable>();
+            castle.hintGroup = Player.Build.Ui("hint", castle.transform).AddComponent<CanvasGroup>();
+            castle.hintText = Player.Build.Text(castle.hintGroup.transform, "Text");
+            castle.text = "ui.map.castle.hint";
             Player.Build.Button(t, "leaderboard", "ui.map.leaderboard", map.Leaderboard);
             var achievements = Player.Build.Ui("achievements", t).transform;
             foreach (var id in Achievements)

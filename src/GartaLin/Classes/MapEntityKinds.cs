@@ -10,13 +10,6 @@ namespace GartaLin.Classes
     }
 
     /// <summary>
-    /// Объект карты, к которому кнопка InteractButtonService.
-    /// </summary>
-    public class CatcherEntity : ResourceMapEntity
-    {
-    }
-
-    /// <summary>
     /// Объект карты, который ходит сам (Mover).
     /// </summary>
     public class CharacterMapEntity : ResourceMapEntity
