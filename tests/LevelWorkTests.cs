@@ -12,6 +12,7 @@ namespace Tests
         {
             var game = Session.Level(1);
             Assert.Equal("1", game.Count("food"));
+            Assert.Equal(0.25f, uFrameKernel.Container.Resolve<ResourceManager>().GetResourceAmount(Resource.eType.FOOD));
             Assert.True(uFrameKernel.Container.Resolve<PathService>().IsReady());
             Assert.Single(uFrameKernel.Container.Resolve<WorkerManager>().GetAllWorkers());
             Assert.Contains("enabled [sprite ui/worker-home]", game.Look("main-building"));

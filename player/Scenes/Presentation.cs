@@ -1,9 +1,6 @@
-using System.Linq;
 using GartaLin;
 using GartaLin.Classes;
 using GartaLin.Components;
-using uFrame.Kernel;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,7 +22,7 @@ namespace Player
             Player.Build.Object<PromoService>("promo");
         }
 
-        /// <summary>The main menu's logo and the play button's glow, and a button for each game of the feed once it has loaded.</summary>
+        /// <summary>The main menu's logo, the play button's glow and the "more games" panel with its buttons.</summary>
         public static void Menu(Transform canvas)
         {
             var background = canvas.Find("background").gameObject;
@@ -47,18 +44,7 @@ namespace Player
                 buttons[i].transform.localPosition = new Vector3(0, -i * 120, 0);
                 buttons[i].gameObject.SetActive(false);
             }
-            System.Action show = () =>
-            {
-                var games = PromoService.instance.gameDefinitions;
-                for (int i = 0; i < buttons.Length && i < games.Length; i++)
-                {
-                    buttons[i].url = games[i].link;
-                    buttons[i].SetupTexture(games[i].loadedTexture);
-                    buttons[i].gameObject.SetActive(true);
-                }
-            };
-            if (PromoService.instance != null && PromoService.instance.gameDefinitions != null && PromoService.instance.gameDefinitions.All(g => g.loadedTexture != null)) show();
-            uFrameKernel.EventAggregator.GetEvent<PromoLoadedEvent>().Subscribe(e => show());
+            panel.gameObject.AddComponent<UIMoreGamesPanel>().buttons = buttons;
         }
 
         /// <summary>The castle's trees and animal (kept off the way to the levels: they draw random numbers).</summary>

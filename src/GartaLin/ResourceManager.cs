@@ -58,9 +58,10 @@ namespace GartaLin
             return counts.TryGetValue(type, out count) ? count : 0;
         }
 
-        public int GetResourceAmount(Resource.eType type)
+        /// <summary>Запас как доля предела.</summary>
+        public float GetResourceAmount(Resource.eType type)
         {
-            return GetCount(type);
+            return (float)GetCount(type) / maxCount;
         }
 
         public Resource[] GetResources()

@@ -5,10 +5,10 @@ namespace GartaLin.Utils
     /// </summary>
     public class TR
     {
-        /// <summary>Перевод, или сам ключ, если перевода нет.</summary>
+        /// <summary>Перевод, или сам ключ, если перевода нет (пустая строка вместо ключа null).</summary>
         public static string _(string key)
         {
-            return TranslationsDataBase.Get(key) ?? key;
+            return TranslationsDataBase.Get(key) ?? key ?? string.Empty;
         }
 
         /// <summary>Перевод, или пустая строка, если перевода нет.</summary>
