@@ -7,20 +7,19 @@ namespace Player
     /// <summary>The credits and the comics: a picture each, with the button that leads on.</summary>
     public static class PlainScenes
     {
-        public static System.Action Picture(string name)
+        /// <summary>The scene's picture on its canvas, which is returned.</summary>
+        static Transform Picture(string name)
         {
-            return () =>
-            {
-                Build.Camera();
-                Build.Image(Build.Ui(name, null, 1280, 800).transform, "picture", name);
-            };
+            Build.Camera();
+            var canvas = Build.Ui(name, null, 1280, 800).transform;
+            Build.Image(canvas, "picture", name);
+            return canvas;
         }
 
         /// <summary>"titles": the credits, with a button back to the main menu.</summary>
         public static void Titles()
         {
-            Picture("titles")();
-            Build.Button(GameObject.Find("titles").transform, "back", "ui.map.mainmenu", () => PreloaderService.instance.LoadScene("mainmenu"));
+            Build.Button(Picture("titles"), "back", "ui.map.mainmenu", () => PreloaderService.instance.LoadScene("mainmenu"));
         }
 
         /// <summary>"comicsN": the comic's picture and its script, which its button calls.</summary>
@@ -28,10 +27,10 @@ namespace Player
         {
             return () =>
             {
-                Picture("comics" + num)();
+                var canvas = Picture("comics" + num);
                 var comics = Build.Object<ComicsController>("comics");
                 comics.comicsNum = num;
-                Build.Button(GameObject.Find("comics" + num).transform, "next", "ui.pause.continue", comics.Next);
+                Build.Button(canvas, "next", "ui.pause.continue", comics.Next);
             };
         }
 
