@@ -80,6 +80,7 @@ namespace Tests
             game.Run("press " + button);
             Assert.Contains("[button, disabled] [image ui/interact-disabled]", game.Look(button));
             Assert.Contains("task-marker", game.Look("Kernel/Originals"));
+            Assert.Empty(UnityEngine.Engine.Errors);
         }
 
         [Fact]

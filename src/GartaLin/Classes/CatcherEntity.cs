@@ -10,17 +10,25 @@ namespace GartaLin.Classes
     public class CatcherEntity : ResourceMapEntity
     {
         private UIInteractButton button;
+        private TaskService taskService;
 
         public override void KernelLoaded()
         {
             base.KernelLoaded();
+            taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
             button = uFrame.Kernel.uFrameKernel.Container.Resolve<InteractButtonService>().GetButtonInstance(this);
+        }
+
+        /// <summary>Обновляется, когда кнопка уже получена (KernelLoaded приходит после первого Update).</summary>
+        public override bool IsNeedUpdate()
+        {
+            return base.IsNeedUpdate() && button != null;
         }
 
         public override void OnUpdate()
         {
             base.OnUpdate();
-            var isAvailable = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>().IsAvailable(this);
+            var isAvailable = taskService.IsAvailable(this);
             button.SetState(isAvailable ? 0 : 1, isAvailable);
         }
 
