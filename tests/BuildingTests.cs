@@ -95,7 +95,9 @@ namespace Tests
             game.Run("click boar", "wait 8", "click panda", "wait 14");
             Assert.Equal("4", game.Count("food"));
             Assert.Contains("panda1 [sprite characters/panda]", game.Look("panda-home"));
-            game.Run("wait 4", "click goldfish", "wait 2");
+            game.Run("wait 4", "hover goldfish");
+            Assert.Contains("header \"Goldfish\"", game.Look("ui-hint"));
+            game.Run("click goldfish", "wait 2");
             Assert.Contains("fill-bar [image ui/spell-fill", game.Look("Kernel/UICanvas/ui-spell-panel"));
         }
     }

@@ -120,7 +120,9 @@ namespace Tests
             game.Run("press ui-pause-panel/continue", "wait 3");
             Assert.Contains("no object", game.Look("ui-pause-panel"));
             Assert.Contains("time-fill fill 0.97", game.Look("level-time-panel"));
-            game.Run("hover main-building", "press ui-menu-button", "press ui-pause-panel/restart");
+            game.Run("hover main-building");
+            Assert.Contains("label \"Needs\"", game.Look("ui-hint/require"));
+            game.Run("press ui-menu-button", "press ui-pause-panel/restart");
             Assert.Contains("\"Start the level again?\"", game.Look("ui-prompt-window"));
             game.Run("press ui-prompt-window/window/ok", "wait 4");
             Assert.Contains("Text \"A new home\"", game.Look("ui-briefing"));

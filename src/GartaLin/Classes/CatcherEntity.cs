@@ -12,14 +12,14 @@ namespace GartaLin.Classes
         private UIInteractButton button;
         private TaskService taskService;
 
-        public override void KernelLoaded()
+        public override void OnSceneLoaded()
         {
-            base.KernelLoaded();
+            base.OnSceneLoaded();
             taskService = uFrame.Kernel.uFrameKernel.Container.Resolve<TaskService>();
             button = uFrame.Kernel.uFrameKernel.Container.Resolve<InteractButtonService>().GetButtonInstance(this);
         }
 
-        /// <summary>Обновляется, когда кнопка уже получена (KernelLoaded приходит после первого Update).</summary>
+        /// <summary>Обновляется, когда кнопка уже получена: после загрузки сцены, когда TaskService знает главное здание.</summary>
         public override bool IsNeedUpdate()
         {
             return base.IsNeedUpdate() && button != null;
