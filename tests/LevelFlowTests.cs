@@ -20,7 +20,7 @@ namespace Tests
             Assert.Contains("Text \"Click to start\"", game.Look("ui-start-panel"));
             Assert.DoesNotContain("time-fill fill", game.Look("level-time-panel"));
             var started = game.Run("click ui-start-panel", "wait 3");
-            Assert.Contains("Analytics: LevelStarted", started);
+            Assert.Contains("Analytics: LevelStarted level=1 gamemode=NONE", started);
             Assert.Contains("arrow-main-building", game.Look("Kernel/Originals"));
             Assert.Contains("time-fill fill 0.99", game.Look("level-time-panel"));
         }
@@ -117,8 +117,10 @@ namespace Tests
             game.Run("key Escape", "wait 5");
             Assert.Contains("continue [button] [image]\n    Text \"Continue\"", game.Look("ui-pause-panel"));
             Assert.Contains("time-fill fill 0.99", game.Look("level-time-panel"));
+            Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<WorkerEntity>().animator.speed);
             game.Run("press ui-pause-panel/continue", "wait 3");
             Assert.Contains("no object", game.Look("ui-pause-panel"));
+            Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<WorkerEntity>().animator.speed);
             Assert.Contains("time-fill fill 0.97", game.Look("level-time-panel"));
             game.Run("hover main-building");
             Assert.Contains("label \"Needs\"", game.Look("ui-hint/require"));

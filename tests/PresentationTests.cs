@@ -55,6 +55,15 @@ namespace Tests
                 Await(cached, () => cached.Look("more-games").Contains("game1"));
                 Assert.Contains("game1 [button] [image 120x90]", cached.Look("more-games"));
             }
+            var lost = "<game name=\"Lost\" link=\"http://promo.example/lost\" jpegUrl=\"http://promo.example/lost.jpg\" pngUrl=\"http://promo.example/lost.png\"/>";
+            using (new FeedServer(("/promo2.xml", Encoding.UTF8.GetBytes(Feed.Replace("<games>", "<games>" + lost))), ("/alicia2.png", picture)))
+            {
+                var game = FromSplash();
+                Await(game, () => game.Look("more-games").Contains("game1"));
+                var buttons = game.Look("more-games");
+                Assert.Contains("game1 [button] [image 120x90]", buttons);
+                Assert.DoesNotContain("game2", buttons);
+            }
         }
 
         [Fact]
@@ -63,8 +72,9 @@ namespace Tests
             using (new FeedServer())
             {
                 var game = FromSplash();
-                Await(game, () => game.Output.Contains("Root element is missing"));
-                Assert.Contains("Exception: System.Xml.XmlException", game.Output);
+                Await(game, () => game.Output.Contains("404"));
+                game.Run("wait 1");
+                Assert.DoesNotContain("Exception", game.Output);
                 Assert.DoesNotContain("game1", game.Look("more-games"));
                 game.Run("wait 12", "press ui-profile-create-window/cancel", "press main-menu/options", "wait 1");
                 Assert.Contains("ui-options-window", game.Look());

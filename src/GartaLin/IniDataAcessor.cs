@@ -17,13 +17,13 @@ namespace GartaLin
         public float GetFloat(string section, string key, float defaultValue)
         {
             float value;
-            return float.TryParse(data[section][key], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : defaultValue;
+            return float.TryParse(data[section] != null ? data[section][key] : null, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value) ? value : defaultValue;
         }
 
         public int GetInt(string section, string key, int defaultValue)
         {
             int value;
-            return int.TryParse(data[section][key], out value) ? value : defaultValue;
+            return int.TryParse(data[section] != null ? data[section][key] : null, out value) ? value : defaultValue;
         }
     }
 }

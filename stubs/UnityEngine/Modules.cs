@@ -51,9 +51,11 @@ namespace UnityEngine.Analytics
 
     public static class Analytics
     {
-        public static AnalyticsResult CustomEvent(string customEventName)
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData = null)
         {
-            Debug.Log("Analytics: " + customEventName);
+            var data = new List<string>();
+            if (eventData != null) foreach (var pair in eventData) data.Add(" " + pair.Key + "=" + pair.Value);
+            Debug.Log("Analytics: " + customEventName + string.Concat(data));
             return AnalyticsResult.Ok;
         }
     }

@@ -18,7 +18,7 @@ namespace GartaLin.Services
         public override void Setup()
         {
             base.Setup();
-            this.OnEvent<SendAnalyticsEvent>().Subscribe(x => UnityEngine.Analytics.Analytics.CustomEvent(x.name));
+            this.OnEvent<SendAnalyticsEvent>().Subscribe(x => UnityEngine.Analytics.Analytics.CustomEvent(x.name, x.parameters));
         }
     }
 }

@@ -64,6 +64,8 @@ namespace GartaLin.Services
             });
             this.OnEvent<SceneLoaderEvent>().Where(x => x.State == SceneState.Unloaded).Subscribe(x =>
             {
+                foreach (var arrow in arrows.Values) Destroy(arrow);
+                foreach (var item in timeouts.Keys) Destroy(item);
                 arrows.Clear();
                 timeouts.Clear();
             });

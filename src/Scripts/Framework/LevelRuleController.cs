@@ -89,6 +89,8 @@ namespace GartaLin.Services
                 .Subscribe(x =>
                 {
                     gameMode = UserProfileManager.instance.GetCurrentProfile().GetGameMode();
+                    isFinishAnimationComplete = false;
+                    unlockedAchievements.Clear();
 
                     var gsettings = x.SceneRoot as GameScene;
 

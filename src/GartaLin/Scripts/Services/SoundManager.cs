@@ -40,6 +40,7 @@ namespace GartaLin.Services
             sound.GetSource().outputAudioMixerGroup = this.testMixer;
             sound.GetSource().loop = false;
             sound.GetSource().Play();
+            this.playingSounds.Add(sound);
         }
         public static SoundManager GetInstance()
         {

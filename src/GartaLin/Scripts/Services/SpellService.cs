@@ -173,6 +173,7 @@ namespace GartaLin.Services
         {
             var baffs = settingsService.levelConfig.GetString("baffs", string.Empty);
             var names = baffs.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            this.currentSpells.Clear();
             
             if (string.IsNullOrEmpty(baffs))
             { 
@@ -473,7 +474,7 @@ namespace GartaLin.Services
             {
                 for (var i = 0; i < this.currentSpells.Count; i++)
                 {
-                    if (currentSpells[i].isReady)
+                    if (currentSpells[i].isReady && Points >= currentSpells[i].points)
                     {
                         this.StartSpell(currentSpells[i].spellType);
                     }

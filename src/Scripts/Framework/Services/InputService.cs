@@ -80,10 +80,10 @@ namespace GartaLin
                 frameStack.Pop();
             }
 
-            // Если активным остался фрейм, не являющийся фреймом победы,
+            // Если фреймов не осталось или активным остался фрейм победы,
             // рассылаем сообщение о снятии паузы
-            if (GetCurrentFrame() != null &&
-                !(GetCurrentFrame() == "ui-win" || GetCurrentFrame() == "ui-win-panel"))
+            if (GetCurrentFrame() == null ||
+                GetCurrentFrame() == "ui-win" || GetCurrentFrame() == "ui-win-panel")
             {
                 uFrameKernel.Instance.Publish(new PauseEvent() { flag = false });
             }

@@ -88,6 +88,11 @@ public class PromoService : uFrame.Kernel.uFrameComponent
 
 		WWW www = new WWW(url);
 		yield return www;
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			Debug.Log(www.error);
+			yield break;
+		}
 
 		var str = www.text;
 
@@ -197,6 +202,8 @@ public class PromoService : uFrame.Kernel.uFrameComponent
 			this.ResetCache();
 		}
 		
+		// A game whose picture could not be loaded is not shown
+		this.gameDefinitions = this.gameDefinitions.Where(x => x.loadedTexture != null).ToArray();
 		while (gameDefinitions.Any(x => x.loadedTexture == null))
 		{
 			yield return null;

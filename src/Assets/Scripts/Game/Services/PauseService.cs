@@ -146,9 +146,9 @@ namespace GartaLin.Services
             var levelService = uFrameKernel.Container.Resolve<LevelSettingsService>();
             int level = levelService.currentLevel;
 
-            AnalyticsEvent.LevelFail(level);
             UIPromptWindow.instance.ShowPromptInGame(TR._("ui.messages.surerestart"), () =>
             {
+                AnalyticsEvent.LevelFail(level);
                 if (PreloaderService.instance != null)
                 {
                     PreloaderService.instance.LoadScene(SceneManager.GetActiveScene().name);
@@ -164,9 +164,9 @@ namespace GartaLin.Services
             var levelService = uFrameKernel.Container.Resolve<LevelSettingsService>();
             int level = levelService.currentLevel;
 
-            AnalyticsEvent.LevelQuit(level);
             UIPromptWindow.instance.ShowPromptInGame(TR._("ui.messages.sureexitmap"), () =>
             {
+                AnalyticsEvent.LevelQuit(level);
                 if (PreloaderService.instance != null)
                 {
                     PreloaderService.instance.LoadScene(UIGlobalMapWindow.GetMapScene());
@@ -225,9 +225,9 @@ namespace GartaLin.Services
             var levelService = uFrameKernel.Container.Resolve<LevelSettingsService>();
             int level = levelService.currentLevel;
 
-            AnalyticsEvent.LevelQuit(level);
             UIPromptWindow.instance.ShowPromptInGame(TR._("ui.messages.sureexitmenu"), () =>
             {
+                AnalyticsEvent.LevelQuit(level);
                 if (PreloaderService.instance != null)
                 {
                     PreloaderService.instance.LoadScene("mainmenu");

@@ -582,7 +582,7 @@ namespace GartaLin
             }
             PathRequestEvent pathRequestEvent = new PathRequestEvent() { from = GetSourceHomeForTarget(target), to = target.GetGameObject() };
             Publish(pathRequestEvent);
-            return pathRequestEvent.result.GetBlockerObject();
+            return pathRequestEvent.result != null ? pathRequestEvent.result.GetBlockerObject() : null;
         }
 
         public Classes.Path.Path GetPathToTarget(ITaskTarget target)
@@ -653,11 +653,11 @@ namespace GartaLin
                     return true;
                 }
             }
-            if ((bool)uFrameKernel.Container.Resolve<InputService>().GetObjectUnder(target.GetPosition()))
+            if (uFrameKernel.Container.Resolve<InputService>().GetObjectUnder(target.GetPosition()) == obj)
             {
                 return true;
             }
-            if ((bool)uFrameKernel.Container.Resolve<InputService>().GetObjectUnder(target.GetTaskMarkerPosition()))
+            if (uFrameKernel.Container.Resolve<InputService>().GetObjectUnder(target.GetTaskMarkerPosition()) == obj)
             {
                 return true;
             }

@@ -218,7 +218,7 @@ namespace GartaLin.Services
 
                                 return weight;
                             }
-                        );
+                        ).ToList();
 
             if (this._producingBuildingCache == null)
             {

@@ -291,6 +291,7 @@ namespace GartaLin.Services
             var levelService = uFrameKernel.Container.Resolve<LevelSettingsService>();
 
             File.WriteAllBytes(PathUtils.GetPath(string.Format("../Guides/{0}_{1}.png", levelService.currentLevel, currentGuide)), texture.EncodeToPNG());
+            Destroy(texture);
 
             for (int i = 0; i < rectangles.Count; i++)
             {
