@@ -81,10 +81,10 @@ namespace GartaLin.Classes
             });
 
 
+            simplebarService = uFrame.Kernel.uFrameKernel.Container.Resolve<SimplebarService>();
+
             InitializeStates();
             SetState();
-
-            simplebarService = uFrame.Kernel.uFrameKernel.Container.Resolve<SimplebarService>();
 
         }
 

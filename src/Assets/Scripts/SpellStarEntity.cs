@@ -30,7 +30,7 @@ namespace GartaLin.Classes
                 corners[i].z = 1f;
             }
 
-            var distance = Vector2.Distance(corners[1], corners[3]);
+            var distance = Vector2.Distance(corners[0], corners[3]);
 
             var w = Mathf.Lerp(0, distance, barImage.fillAmount);
 

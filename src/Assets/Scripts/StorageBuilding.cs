@@ -11,7 +11,7 @@ namespace GartaLin.Classes
             if (level > 0)
             {
                 var addMaxCmd = new AddMaxResourcesCmd();
-                addMaxCmd.maxResources = config.GetInt("restoretime");
+                addMaxCmd.maxResources = config.GetInt("maxresources");
                 Publish(addMaxCmd);
             }
         }
@@ -20,7 +20,7 @@ namespace GartaLin.Classes
         {
             base.LevelUp();
             var addMaxCmd = new AddMaxResourcesCmd();
-            addMaxCmd.maxResources = config.GetInt("restoretime");
+            addMaxCmd.maxResources = config.GetInt("maxresources");
             Publish(addMaxCmd);
         }
 

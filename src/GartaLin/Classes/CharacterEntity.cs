@@ -14,7 +14,8 @@ namespace GartaLin.Classes
         public override void Awake()
         {
             base.Awake();
-            mover = GetComponent<Mover>() ?? gameObject.AddComponent<Mover>();
+            mover = GetComponent<Mover>();
+            if (mover == null) mover = gameObject.AddComponent<Mover>();
             brain = new Brain(this);
         }
 

@@ -28,8 +28,8 @@ namespace GartaLin.Classes
         {
             base.OnLevelInitialize();
 
-            int workerCount = FindObjectsOfType<WorkerEntity>().Where(x => x.workerType == workerPrefab.GetComponent<WorkerEntity>().workerType && (workerPrefab.GetComponent<WorkerEntity>().home == null
-                || workerPrefab.GetComponent<WorkerEntity>().home == this)).Count();
+            int workerCount = FindObjectsOfType<WorkerEntity>().Where(x => x.workerType == workerPrefab.GetComponent<WorkerEntity>().workerType && (x.home == null
+                || x.home == this)).Count();
 
             for (var i = 0; i < level - workerCount; i++)
             {

@@ -91,7 +91,7 @@ namespace GartaLin
 
         public UnityEngine.Vector3 GetEntryPoint(int idx)
         {
-            if (idx < enterPoints.Length)
+            if (idx > -1 && idx < enterPoints.Length)
             {
                 return enterPoints[idx] + transform.position;
             }

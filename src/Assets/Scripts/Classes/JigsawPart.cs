@@ -209,6 +209,7 @@ namespace GartaLin.Classes
                             list.Add(this);
                             list.AddRange(group);
                             list.Add(slot.slotObject);
+                            list.AddRange(slot.slotObject.group);
 
                             foreach (var childPart in slot.slotObject.group)
                             {

@@ -58,7 +58,7 @@ namespace GartaLin.Classes
 
             for (int i = 0; i < worker.mover.animator.layerCount; i++)
             {
-                if (weight > worker.mover.animator.GetLayerWeight(i))
+                if (worker.mover.animator.GetLayerWeight(i) > weight)
                 {
                     weight = worker.mover.animator.GetLayerWeight(i);
                     currentLayer = i;

@@ -97,6 +97,7 @@ namespace GartaLin.Classes.Animals
                         }
                     }
                     if (isWorkingOnTarget) continue;
+                    currentTarget = avalibleTargetObjects[i];
                     return true;
                 }
             }
@@ -104,7 +105,6 @@ namespace GartaLin.Classes.Animals
         }
 
         private void StartStealing() {
-            currentTarget = avalibleTargetObjects.First(x => x.IsWorkAvailable());
             currentTarget.SetStealing(true);
             timeout = Random.Range(min_wait_time, max_wait_time);
             brain.PushTask(new RavenBirdFlyTask(Vector3.zero, currentTarget.GetRavenPosition()));
