@@ -38,7 +38,7 @@ namespace Player
                 case "press": Press(arg); break;
                 case "key": Key(arg); break;
                 case "type": Type(arg, parts.Length > 2 ? parts[2] : ""); break;
-                case "wait": Engine.Run(float.Parse(arg ?? "1", CultureInfo.InvariantCulture)); break;
+                case "wait": Wait(arg ?? "1"); break;
                 case "look": Look(arg); break;
                 default: GartaLin.Services.WBConsole.Execute(line); break;
             }
@@ -96,6 +96,12 @@ namespace Player
             Engine.Frame();
             EventSystem.current.Up(go);
             Engine.Frame();
+        }
+
+        void Wait(string seconds)
+        {
+            if (float.TryParse(seconds, NumberStyles.Float, CultureInfo.InvariantCulture, out float time)) Engine.Run(time);
+            else output.WriteLine("no time " + seconds);
         }
 
         void Key(string name)

@@ -69,6 +69,9 @@ namespace Tests
             Assert.Contains("\"Ann\"", list);
             Assert.DoesNotContain("\"Ben\"", list);
             Assert.Single(UserProfileManager.GetInstance().profiles);
+            game.Run("press ui-profile-select-window/select", "wait 1");
+            Assert.Contains("\"Welcome, Ann!\"", game.Look("profile-display"));
+            Assert.DoesNotContain("Exception", game.Output);
         }
 
         [Fact]
@@ -80,6 +83,12 @@ namespace Tests
                 "press ui-options-window/apply", "press ui-options-window/close");
             Assert.Equal(OptionsManager.PreprocessVolume(0.7f), SoundManager.GetInstance().musicMixer.audioMixer.values["MusicVolume"]);
             Assert.False(Screen.fullScreen);
+            game.Run("press main-menu/options", "wait 1", "press ui-options-window/list/_OPTION_RESOLUTION/prev", "press ui-options-window/apply",
+                "press ui-options-window/list/_OPTION_RESOLUTION/next", "press ui-options-window/list/_SOUND_ENABLED/next", "press ui-options-window/apply");
+            Assert.Equal(1920, Screen.width);
+            Assert.Equal(-80f, SoundManager.GetInstance().musicMixer.audioMixer.values["MusicVolume"]);
+            game.Run("press ui-options-window/list/_SOUND_ENABLED/prev", "press ui-options-window/apply", "press ui-options-window/close");
+            Assert.Equal(OptionsManager.PreprocessVolume(0.7f), SoundManager.GetInstance().musicMixer.audioMixer.values["MusicVolume"]);
 
             var restarted = MainMenu(game.Saves);
             restarted.Run("press ui-profile-create-window/cancel", "press main-menu/options", "wait 1");

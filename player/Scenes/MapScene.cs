@@ -29,6 +29,7 @@ namespace Player
             for (int i = 0; i < PuzzleScene.Count; i++)
             {
                 var button = Player.Build.Button<UILevelMapAdvancedButton>(content, PuzzleScene.Name(i), null, null);
+                button.transform.localPosition = new Vector3((Levels + i) * 60, 0, 0);
                 button.isPuzzle = true;
                 Player.Build.Image(button.transform, "selected", "map/selected").gameObject.SetActive(false);
             }

@@ -27,7 +27,7 @@ namespace GartaLin.Components
             {
                 records.Add(new sScoreRecord { profile = profile.name, current = profile == current, time = profile.GetTime(level), score = profile.GetScore(level) });
             }
-            records = records.OrderByDescending(x => x.score).ThenBy(x => x.time).ToList();
+            records = records.OrderByDescending(x => x.score).ThenBy(x => x.time).Take(5).ToList();
             while (records.Count < 5)
             {
                 records.Add(new sScoreRecord { profile = "-" });

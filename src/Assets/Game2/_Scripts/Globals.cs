@@ -8,7 +8,6 @@ public static class SystemExtenstions
 
     public static void Shuffle<T>(this T[] array)
     {
-        rng = new System.Random();
         int n = array.Length;
         while (n > 1)
         {

@@ -145,11 +145,13 @@ namespace GartaLin.Components
                     if (hasSelection)
                     {
                         UserProfileManager.instance.SelectProfile(UserProfileManager.instance.profiles[0]);
+                        selectedIndex = UserProfileManager.instance.GetCurrentProfileIndex();
                         RefreshState();
                         UIProfileDisplay.instance.Refresh();
                     }
                     else
                     {
+                        selectedIndex = UserProfileManager.instance.GetCurrentProfileIndex();
                         RefreshState();
                     }
                     

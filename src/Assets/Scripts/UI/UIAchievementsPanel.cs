@@ -20,7 +20,7 @@ namespace GartaLin.Components {
         }
 
         public void ShowAdvanced(string achievementText) {
-            var strings = achievementText.Split(new char[]{':'});
+            var strings = achievementText.Split(new char[]{':'}, 2);
             if (strings.Length > 1) {
                 titleText.text = strings[0];
                 descriptionText.text = strings[1];

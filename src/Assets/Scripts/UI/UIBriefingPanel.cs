@@ -40,6 +40,7 @@ namespace GartaLin.Components {
             for(int i=0;i<goalsGo.childCount;i++) {
                 if (i < goals.Length) {
                     goalsGo.GetChild(i).GetComponentInChildren<Text>(true).text = goals[i];
+                    goalsGo.GetChild(i).gameObject.SetActive(true);
                 } else {
                     goalsGo.GetChild(i).gameObject.SetActive(false);
                 }

@@ -31,7 +31,7 @@ namespace GartaLin.Classes
                 string tempPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetTempFileName() + ".jpg");
                 File.Copy(filePath, tempPath);
 
-                var key = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true);
+                using var key = Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true);
 
                 switch (style)
                 {
@@ -50,8 +50,7 @@ namespace GartaLin.Classes
                         break;
                 }
                
-               SystemParametersInfo(SPI_SETDESKWALLPAPER, 0, tempPath, SPIF_UPDATEINIFILE | SPIF_SENDWININICHANGE);
-               success = true;
+               success = SystemParametersInfo(SPI_SETDESKWALLPAPER, 0, tempPath, SPIF_UPDATEINIFILE | SPIF_SENDWININICHANGE) != 0;
             }
             catch (Exception ex)
             {

@@ -51,7 +51,7 @@ namespace GartaLin
            {
                foreach (var t in x.resources)
                {
-                   var idx = (int)t.Type;
+                   var idx = Array.FindIndex(uiSlots, s => s.rType == t.Type);
                    if (idx > -1 && idx < uiSlots.Length && t.Count > 0)
                    {
                        uiSlots[idx].PunchColor(uiSlots[idx].defaultColor);
@@ -63,7 +63,7 @@ namespace GartaLin
             {
                 foreach (var t in x.resources)
                 {
-                    var idx = (int)t.Type;
+                    var idx = Array.FindIndex(uiSlots, s => s.rType == t.Type);
                     if (idx > -1 && idx < uiSlots.Length && t.Count > 0)
                     {
                         uiSlots[idx].PunchColor(Color.red);

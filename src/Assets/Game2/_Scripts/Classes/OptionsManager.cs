@@ -52,6 +52,11 @@ namespace GartaLin.Classes
                     SoundManager.GetInstance().musicMixer.audioMixer.SetFloat("MusicVolume", -80);
                     SoundManager.GetInstance().sfxMixer.audioMixer.SetFloat("SFXVolume", -80);
                 }
+                else
+                {
+                    SoundManager.GetInstance().musicMixer.audioMixer.SetFloat("MusicVolume", PreprocessVolume(MusicVolume / 100));
+                    SoundManager.GetInstance().sfxMixer.audioMixer.SetFloat("SFXVolume", PreprocessVolume(SFXVolume / 100));
+                }
             }
         }
         
@@ -148,6 +153,7 @@ namespace GartaLin.Classes
     			var parsed = value.Split('x');
                 int x = int.Parse(parsed[0]);
                 int y = int.Parse(parsed[1]);
+                Screen.SetResolution(x, y, Screen.fullScreen);
                 UserProfileManager.storage["Resolution"] = value;
        		}
     	}

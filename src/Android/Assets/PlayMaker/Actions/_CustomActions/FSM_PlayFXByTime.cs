@@ -7,6 +7,8 @@ using UnityEngine;
 public class FSM_PlayFXByTime : FsmStateAction
 {
 	private GartaLin.Entity entity;
+	// Оставшееся время задержки
+	private float timer;
 
 	// Целевой объект
 	public FsmGameObject go = new FsmGameObject();
@@ -31,8 +33,8 @@ public class FSM_PlayFXByTime : FsmStateAction
 			return;
 		}
 
-		time.Value -= Time.deltaTime;
-		if (time.Value < 0) {
+		timer -= Time.deltaTime;
+		if (timer < 0) {
 			Vector3 playPosition;
 			if(fxPosition.Value.sqrMagnitude > 0.0f) {
 				playPosition = fxPosition.Value;
@@ -55,6 +57,7 @@ public class FSM_PlayFXByTime : FsmStateAction
 
 	public override void OnEnter()
 	{
+		timer = time.Value;
 		if (go.Value != null) {
 			entity = go.Value.GetComponent<GartaLin.Entity>();
 		}

@@ -14,6 +14,8 @@ public class FSM_PlaySound : FsmStateAction
 	public FsmString soundName = new FsmString();
 	// Позиция звука
 	public FsmVector3 soundPosition = new FsmVector3();
+	// Оставшееся время задержки
+	private float timer;
 
 	public override void Reset()
 	{
@@ -25,8 +27,8 @@ public class FSM_PlaySound : FsmStateAction
 
 	public override void OnUpdate()
 	{
-		time.Value -= Time.deltaTime;
-		if (time.Value < 0) {
+		timer -= Time.deltaTime;
+		if (timer < 0) {
 			// Play sound here
 			SoundManager.GetInstance ().PlaySound (soundName.Value);
 			Finish ();
@@ -35,6 +37,7 @@ public class FSM_PlaySound : FsmStateAction
 
 	public override void OnEnter ()
 	{
+		timer = time.Value;
 	}
 
 }
