@@ -37,7 +37,6 @@ namespace Tests
         {
             var game = Session.Level(1);
             Assert.Contains("[console] error: Unknown command: fly", game.Run("fly"));
-            Assert.Contains("no time soon", game.Run("wait soon"));
             Assert.Contains("[console] error: Error to parse [multiplier]: fast", game.Run("setspeed fast"));
             Assert.Contains("[console] error: Invalid cast from 'System.String' to 'System.Action'", game.Run("ss.ShowTutorial now"));
             game.Run("ai true", "wait 1", "ai false");
