@@ -31,37 +31,37 @@ namespace GartaLin.Classes
         public void OnPathLoaded()
         {
             for (int i = 0; i < targets.Length; ++i) {
-                var testEv = new PathRequestEvent()
+                var request = new PathRequestEvent()
                 {
                     from = gameObject,
                     to = targets[i]
                 };
-                Publish(testEv);
+                Publish(request);
 
-                if (testEv.result != null && testEv.result.IsValid() == true) {
-                    var blockerObjects = testEv.result.GetAllBlockerObjects();
+                if (request.result != null && request.result.IsValid() == true) {
+                    var blockerObjects = request.result.GetAllBlockerObjects();
                     for (int c = 0; c < blockerObjects.Count; ++c) {
                         if (blockerObjects[c] != null) {
-                            var _target = blockerObjects[c].GetComponent<ITaskTarget>();
+                            var target = blockerObjects[c].GetComponent<ITaskTarget>();
 
                             brain.PushTask(new CharacterTaskMoveTo(blockerObjects[c]));
 
                             brain.PushTask(new CharacterFunctionTask(x => {
-                                currentTask = _target;
+                                currentTask = target;
                             }));
 
                             brain.PushTask(new CharacterFunctionTask(x => {
                                 GetComponent<Animator>().SetBool("action", true);
                             }));
 
-                            brain.PushTask(new CharacterTaskTimeout(_target.GetInteractCount() * 3));
+                            brain.PushTask(new CharacterTaskTimeout(target.GetInteractCount() * 3));
 
                             brain.PushTask(new CharacterFunctionTask(x => {
                                 GetComponent<Animator>().SetBool("action", false);
                             }));
 
                             brain.PushTask(new CharacterFunctionTask(x => {
-                                (_target as ResourceMapEntity).SimulateTaskComplete();
+                                (target as ResourceMapEntity).SimulateTaskComplete();
                             }));
                         }
                     }
