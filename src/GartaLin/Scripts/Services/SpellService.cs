@@ -236,12 +236,12 @@ namespace GartaLin.Services
                 });
             }
 
-            var setActive = currentSpells.Count == 0;
-            if (!setActive)
+            var noSpells = currentSpells.Count == 0;
+            if (!noSpells)
                 isSpellUsed = false;
             this.Publish(new UISpellPanelHideEvent()
             {
-                hide = setActive
+                hide = noSpells
             });
         }
 
