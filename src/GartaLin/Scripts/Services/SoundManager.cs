@@ -209,11 +209,11 @@ namespace GartaLin.Services
 
         private AudioPoolable PopulateFunction(AudioPoolable original)
         {
-            var buffer = UnityEngine.Object
+            var copy = UnityEngine.Object
                 .Instantiate(original.gameObject);
-            buffer.name = original.name;
-            buffer.transform.SetParent(original.transform.parent != null ? original.transform.parent : this.transform.Find(buffer.name));
-            return buffer.GetComponent<AudioPoolable>();
+            copy.name = original.name;
+            copy.transform.SetParent(original.transform.parent != null ? original.transform.parent : this.transform.Find(copy.name));
+            return copy.GetComponent<AudioPoolable>();
         }
     }
 }
