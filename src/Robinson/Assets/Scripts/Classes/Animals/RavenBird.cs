@@ -121,12 +121,12 @@ namespace GartaLin.Classes.Animals
             base.OnInputDown();
             if (brain.GetCurrentTask() != null && (brain.GetCurrentTask() as RavenStealing) != null) {
                 brain.SendEvent(kHitingKey);
-                var sendEventCmd = new PlayFXCmd();
-                sendEventCmd.owner = this;
-                sendEventCmd.timeout = 0;
-                sendEventCmd.position = transform.position;
-                sendEventCmd.fxName = "fx-feathers";
-                Publish(sendEventCmd);
+                var fxCmd = new PlayFXCmd();
+                fxCmd.owner = this;
+                fxCmd.timeout = 0;
+                fxCmd.position = transform.position;
+                fxCmd.fxName = "fx-feathers";
+                Publish(fxCmd);
             }
         }
     }
