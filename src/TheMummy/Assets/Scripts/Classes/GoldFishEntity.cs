@@ -103,12 +103,12 @@ namespace Assets.Game.Classes
                     moving = false;
                     trail.StopEmission();
 
-                    PlayFXCmd p = new PlayFXCmd();
-                    p.fxName = "fx-gold-fish-ui";
-                    p.owner = this;
-                    p.timeout = 0;
-                    p.position = trail.transform.position;
-                    Publish(p);
+                    PlayFXCmd fx = new PlayFXCmd();
+                    fx.fxName = "fx-gold-fish-ui";
+                    fx.owner = this;
+                    fx.timeout = 0;
+                    fx.position = trail.transform.position;
+                    Publish(fx);
 
                     yield return new WaitForSeconds(1f);
 
