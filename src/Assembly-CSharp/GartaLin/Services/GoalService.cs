@@ -157,9 +157,9 @@ namespace GartaLin.Services
 
 		IniSectionAccessor FindGoalAccessorById(string id)
 		{
-			var levelID = uFrameKernel.Container.Resolve<LevelSettingsService>().levelConfig.GetStringArray("goal");
-			for (int i = 0; i < levelID.Length; i++) {
-				var section = ConfigDatabase.instance.GetSection("levelbalance", levelID[i]);
+			var goalIds = uFrameKernel.Container.Resolve<LevelSettingsService>().levelConfig.GetStringArray("goal");
+			for (int i = 0; i < goalIds.Length; i++) {
+				var section = ConfigDatabase.instance.GetSection("levelbalance", goalIds[i]);
 				if(section.GetString("id", string.Empty) == id)
 					return section;
 			}
@@ -169,11 +169,11 @@ namespace GartaLin.Services
 
 		void CreateGoals()
 		{
-			var levelID = uFrameKernel.Container.Resolve<LevelSettingsService>().levelConfig.GetStringArray("goal");
+			var goalIds = uFrameKernel.Container.Resolve<LevelSettingsService>().levelConfig.GetStringArray("goal");
 
 			currentGoals = new List<BaseGoal>();
-			for (int i = 0; i < levelID.Length; i++) {
-				var section = ConfigDatabase.instance.GetSection("levelbalance", levelID[i]);
+			for (int i = 0; i < goalIds.Length; i++) {
+				var section = ConfigDatabase.instance.GetSection("levelbalance", goalIds[i]);
 					if(!section.GetBool("hidden", false))
 					{
 						var type = "GartaLin.Classes.Goals." + section.GetString("type",string.Empty);
