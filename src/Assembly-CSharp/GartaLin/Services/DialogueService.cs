@@ -96,16 +96,16 @@ namespace GartaLin.Services
 				List<RaycastResult> results = new List<RaycastResult>();
 				EventSystem.current.RaycastAll(pointerData, results);
 				
-				bool a = false;
+				bool clickedPanel = false;
 				for (int i = 0; i < results.Count; i++) {
 					if(results[i].gameObject.transform.parent == panelTransform)
 					{
-						a = true;
+						clickedPanel = true;
 						break;
 					}
 				}
 
-				if(a)
+				if(clickedPanel)
 				{
 					HideTooltip();
 					if(showQueue.Count > 0)
