@@ -91,14 +91,14 @@ namespace GartaLin.Classes
 
         void CreateWorker(int i)
         {
-            var worker = Instantiate(workerPrefab, GetEntryPoint(0), Quaternion.identity) as GameObject;
+            var worker = Instantiate(workerPrefab, GetEntryPoint(0), Quaternion.identity);
             worker.transform.parent = GameObject.Find("root").transform;
             worker.GetComponent<WorkerEntity>().home = this;
             worker.GetComponent<WorkerEntity>().homeSlot = 0;
 
-            var r = new RegisterWorkerCmd();
-            r.worker = worker.GetComponent<WorkerEntity>();
-            this.Publish(r);
+            var cmd = new RegisterWorkerCmd();
+            cmd.worker = worker.GetComponent<WorkerEntity>();
+            this.Publish(cmd);
             if (worker.GetComponent<WorkerEntity>().isNeedHideHome)
             {
                 worker.GetComponent<WorkerEntity>().EnterHome();
@@ -112,9 +112,9 @@ namespace GartaLin.Classes
 
         public void DestroyWorker(WorkerEntity worker)
         {
-            var r = new UnRegisterWorkerCmd();
-            r.worker = worker;
-            this.Publish(r);
+            var cmd = new UnRegisterWorkerCmd();
+            cmd.worker = worker;
+            this.Publish(cmd);
             RebuildIcons();
 
             this.allworkers.Remove(worker);
