@@ -193,11 +193,11 @@ namespace GartaLin.Classes
             if (this.produce != null && this.produce.Length > 0)
             {
                 var type = Resource.eType.FOOD;
-                var publish = new AchievementCounterEvent();
+                var achievementEvent = new AchievementCounterEvent();
 
-                publish.count = 1;
-                publish.ev = "DOG_BARRIER";
-                Publish(publish);
+                achievementEvent.count = 1;
+                achievementEvent.ev = "DOG_BARRIER";
+                Publish(achievementEvent);
 
                 if (this.produce[0].Type == Resource.eType.SECRET)
                 {
