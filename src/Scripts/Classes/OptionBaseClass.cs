@@ -167,8 +167,7 @@ namespace GartaLin.Classes
 
         public override string GetCurrentValue(PropertyInfo info, object obj)
         {
-            var val = ((int)info.GetValue(obj, null)).ToString();
-            return val;
+            return ((int)info.GetValue(obj, null)).ToString();
         }
 
         public override void PostApply(PropertyInfo info, object obj)
@@ -197,8 +196,7 @@ namespace GartaLin.Classes
 
         public override string GetCurrentValue(PropertyInfo info, object obj)
         {
-            var val = (string)info.GetValue(obj, null);
-            return val;
+            return (string)info.GetValue(obj, null);
         }
     }
 
