@@ -237,16 +237,16 @@ namespace GartaLin.Components
 				scrollRect.horizontalNormalizedPosition=Mathf.Clamp01(scrollRect.horizontalNormalizedPosition+Time.deltaTime*scrollSpeed);
 			}
 			var localPos=Camera.main.ScreenToViewportPoint(Input.mousePosition);
-			float pointY1=localPos.y;
-			float pointX1=Camera.main.ScreenToViewportPoint(Input.mousePosition).x;
+			float pointerY=localPos.y;
+			float pointerX=Camera.main.ScreenToViewportPoint(Input.mousePosition).x;
 
-			float leftValue=Mathf.Clamp(border_c-pointX1, 0, border_c)*10;
-			float rightValue=Mathf.Clamp(pointX1-0.9f, 0, border_c)*10;
+			float leftValue=Mathf.Clamp(border_c-pointerX, 0, border_c)*10;
+			float rightValue=Mathf.Clamp(pointerX-0.9f, 0, border_c)*10;
 
 			leftValue=Mathf.Lerp(oldLeftValue, leftValue, Time.deltaTime*(leftValue<oldLeftValue?100:2));
 			rightValue=Mathf.Lerp(oldRightValue, rightValue, Time.deltaTime*(rightValue<oldRightValue?100:2));
 
-			if (pointY1<0.3f || pointY1>0.7f)
+			if (pointerY<0.3f || pointerY>0.7f)
 			{
 				leftValue=rightValue=0;
 			}
