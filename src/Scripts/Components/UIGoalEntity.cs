@@ -14,7 +14,7 @@ namespace GartaLin.Components
 		Image normal;
 		Image check;
 		Image mark;
-		Timer cTimer = new Timer(1f);
+		Timer highlightTimer = new Timer(1f);
 		bool isHighlight;
 		RectTransform rectTransform;
 		bool isAlreadyCompleted;
@@ -51,7 +51,7 @@ namespace GartaLin.Components
 		public void Update()
 		{			
 			rectTransform.localScale=Vector3.one;
-			if (isHighlight && cTimer.Tick())
+			if (isHighlight && highlightTimer.Tick())
 			{
 				goal.OnHighlightTick();
 			}
