@@ -35,7 +35,7 @@ namespace GartaLin.Components {
 			}
 		}
 
-		readonly Color mColor = new Color(36 / 255f, 09 / 255f, 01 / 255f, 255f);
+		readonly Color normalTextColor = new Color(36 / 255f, 09 / 255f, 01 / 255f, 255f);
 
 		public void Awake()
 		{
@@ -47,7 +47,7 @@ namespace GartaLin.Components {
 			slot.gameObject.SetActive(true);
 			slot.SetText("1");
 			slot.SetIcon("Icons/SimpleResources/" + workerType.ToString().ToLower());
-			slot.SetTextColor(mColor);
+			slot.SetTextColor(normalTextColor);
 			if (!workerManager.IsHaveWorker(workerType)) 
 			{
 				slot.SetTextColor(Color.red);
@@ -81,7 +81,7 @@ namespace GartaLin.Components {
 						slots[i].gameObject.SetActive(true);
 						slots[i].SetText(resources[i].Count.ToString());
 						slots[i].SetIcon("Icons/SimpleResources/" + resources[i].Type.ToString().ToLower());
-						slots[i].SetTextColor(mColor);
+						slots[i].SetTextColor(normalTextColor);
 
 						if (checkResources) 
 						{
@@ -103,7 +103,7 @@ namespace GartaLin.Components {
 						slots[i].gameObject.SetActive(true);
 						slots[i].SetText(resources[i-1].Count.ToString());
 						slots[i].SetIcon("Icons/SimpleResources/" + resources[i-1].Type.ToString().ToLower());
-						slots[i].SetTextColor(mColor);
+						slots[i].SetTextColor(normalTextColor);
 						
 						if (checkResources) 
 						{
