@@ -135,7 +135,7 @@ namespace GartaLin.Classes
 
 
             iTween.Init(gameObject);
-			ah_timeout = UnityEngine.Random.Range(7f, max_ah_timeout_c);
+			ah_timeout = UnityEngine.Random.Range(min_ah_timeout_c, max_ah_timeout_c);
             fsm = GetComponent<PlayMakerFSM>();
             gameObject.AddComponent<Highlighter>();
 
@@ -223,7 +223,7 @@ namespace GartaLin.Classes
                 if (IsNeedHighlight())
                     this.AnimateShaderHighlight();
 
-                ah_timeout = UnityEngine.Random.Range(7f, max_ah_timeout_c);
+                ah_timeout = UnityEngine.Random.Range(min_ah_timeout_c, max_ah_timeout_c);
             }
 
         }
@@ -389,9 +389,9 @@ namespace GartaLin.Classes
                         evt.target = this;
                         Publish(evt);
 
-                        var evt2 = new ShowOutlineHintCmd();
-                        evt2.target = this;
-                        Publish(evt2);
+                        var showOutlineHint = new ShowOutlineHintCmd();
+                        showOutlineHint.target = this;
+                        Publish(showOutlineHint);
                     }
                 }
             }
@@ -405,9 +405,9 @@ namespace GartaLin.Classes
             evt.target = this;
             this.Publish(evt);
 
-            var evt2 = new HideOutlineHintCmd();
-            evt2.target = this;
-            this.Publish(evt2);
+            var hideOutlineHint = new HideOutlineHintCmd();
+            hideOutlineHint.target = this;
+            this.Publish(hideOutlineHint);
         }
 
         public virtual bool IsTaskPending()
@@ -577,9 +577,9 @@ namespace GartaLin.Classes
                 Publish(hideHint);
 
 
-                var evt2 = new HideOutlineHintCmd();
-                evt2.target = this;
-                Publish(evt2);
+                var hideOutlineHint = new HideOutlineHintCmd();
+                hideOutlineHint.target = this;
+                Publish(hideOutlineHint);
 
 
                 var hideAttention = new HideAttentionCmd();
@@ -603,9 +603,9 @@ namespace GartaLin.Classes
                 Publish(hideHint);
 
 
-                var evt2 = new HideOutlineHintCmd();
-                evt2.target = this;
-                Publish(evt2);
+                var hideOutlineHint = new HideOutlineHintCmd();
+                hideOutlineHint.target = this;
+                Publish(hideOutlineHint);
 
                 var hideAttention = new HideAttentionCmd();
                 hideAttention.target = this;
@@ -673,9 +673,9 @@ namespace GartaLin.Classes
             {
                 if (!string.IsNullOrEmpty(fxProgress))
                 {
-                    var evt2 = new StopFxCmd();
-                    evt2.owner = this;
-                    Publish(evt2);
+                    var stopFx = new StopFxCmd();
+                    stopFx.owner = this;
+                    Publish(stopFx);
 
                 }
 
@@ -731,9 +731,9 @@ namespace GartaLin.Classes
             Publish(hideHint);
 
 
-            var evt2 = new HideOutlineHintCmd();
-            evt2.target = this;
-            Publish(evt2);
+            var hideOutlineHint = new HideOutlineHintCmd();
+            hideOutlineHint.target = this;
+            Publish(hideOutlineHint);
 
 
             if (!string.IsNullOrEmpty(fxFinished))
@@ -793,10 +793,10 @@ namespace GartaLin.Classes
 
                 if (starCount > 0)
                 {
-                    var evt3 = new ThrowStarsCmd();
-                    evt3.position = GetFXPosition();
-                    evt3.count = starCount;
-                    this.Publish(evt3);
+                    var throwStars = new ThrowStarsCmd();
+                    throwStars.position = GetFXPosition();
+                    throwStars.count = starCount;
+                    this.Publish(throwStars);
                 }
 
                 isTaskCompleted = true;
@@ -807,10 +807,10 @@ namespace GartaLin.Classes
                 }
 
                 {
-                    var evt2 = new GoalEventCmd();
-                    evt2.ev = "TASK_FINISHED";
-                    evt2.data = new object[] { this.guid };
-                    this.Publish(evt2);
+                    var goalEvent = new GoalEventCmd();
+                    goalEvent.ev = "TASK_FINISHED";
+                    goalEvent.data = new object[] { this.guid };
+                    this.Publish(goalEvent);
                 }
 
 
@@ -836,10 +836,10 @@ namespace GartaLin.Classes
                     repairFx.fxName = "fx-repairs";
                     this.Publish(repairFx);
 
-                    var evt2 = new ShowFloatText();
-                    evt2.position = GetFXPosition();
-                    evt2.text = TR._(repairText);
-                    this.Publish(evt2);
+                    var floatText = new ShowFloatText();
+                    floatText.position = GetFXPosition();
+                    floatText.text = TR._(repairText);
+                    this.Publish(floatText);
                 }
 
                 CheckInputEnter();
