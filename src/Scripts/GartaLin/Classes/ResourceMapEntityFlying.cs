@@ -38,8 +38,8 @@ namespace GartaLin.Classes
             fx.fxName = "fx-resources-gold";
             Publish(fx);
 
-            var v = uFrame.Kernel.uFrameKernel.Container.Resolve<WorkerManager>();
-            var workers = v.GetWorkersForTaskTarget(this);
+            var workerManager = uFrame.Kernel.uFrameKernel.Container.Resolve<WorkerManager>();
+            var workers = workerManager.GetWorkersForTaskTarget(this);
 
 
             if (workers.Length > 0)
