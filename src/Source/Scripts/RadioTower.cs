@@ -219,10 +219,10 @@ namespace GartaLin.Classes
                     userProfile.GetStorageBool(Resource.eType.GOLD.ToString()))
                 {
                    //achievement radio tower все ресурсы
-                   AchievementCounterEvent ev2 = new AchievementCounterEvent();
-                   ev2.ev = "RADIO_TOWER_USE_ALL_RESOURCES";
-                   ev2.count = 1;
-                   Publish(ev2);
+                   AchievementCounterEvent evAllResources = new AchievementCounterEvent();
+                   evAllResources.ev = "RADIO_TOWER_USE_ALL_RESOURCES";
+                   evAllResources.count = 1;
+                   Publish(evAllResources);
                 }
 
                 //achievement radio tower
