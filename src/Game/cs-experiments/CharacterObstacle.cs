@@ -95,13 +95,13 @@ namespace GartaLin.Classes
                 var pathService = uFrame.Kernel.uFrameKernel.Container.Resolve<PathService>();
                 var rnd = new System.Random();
                 
-                GameObject [] hardOrderList = multipleTargets.OrderBy(x => rnd.Next()).ToArray();
+                GameObject [] shuffledTargets = multipleTargets.OrderBy(x => rnd.Next()).ToArray();
 
-                for (int i = 0; i < hardOrderList.Length; ++i)
+                for (int i = 0; i < shuffledTargets.Length; ++i)
                 {
-                    if (pathService.PathIsValidAndUnblockedInclusive(gameObject, hardOrderList[i]) == true)
+                    if (pathService.PathIsValidAndUnblockedInclusive(gameObject, shuffledTargets[i]) == true)
                     {
-                        return hardOrderList[i];
+                        return shuffledTargets[i];
                     }
                 }
                 return null;
