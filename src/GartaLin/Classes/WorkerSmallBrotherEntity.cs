@@ -6,9 +6,9 @@ namespace GartaLin.Classes
         public override void KernelLoaded()
         {
             base.KernelLoaded();
-            int curId = uFrame.Kernel.uFrameKernel.Container.Resolve<Services.LevelSettingsService>().currentLevel;
+            int currentLevel = uFrame.Kernel.uFrameKernel.Container.Resolve<Services.LevelSettingsService>().currentLevel;
 
-            if (curId > 10)
+            if (currentLevel > 10)
             {
                 SetSkinIndex(1);
             }
