@@ -166,14 +166,14 @@ namespace GartaLin.Services
         }
 
         #region RemoveRoof
-        internal void RemoveRoof(GameObject value, SpriteRenderer renderer, float waitTimeout, float timeout)
+        internal void RemoveRoof(GameObject go, SpriteRenderer renderer, float waitTimeout, float timeout)
         {
-            this.StartCoroutine(_RemoveRoof(value, renderer, waitTimeout, timeout));
+            this.StartCoroutine(_RemoveRoof(go, renderer, waitTimeout, timeout));
         }
 
         IEnumerator _RemoveRoof(GameObject go, SpriteRenderer renderer, float waitTimeout, float timeout)
         {
-            float _maxTimeout = timeout;
+            float maxTimeout = timeout;
                         //Timer start
             while (waitTimeout > 0)
             {
@@ -184,7 +184,7 @@ namespace GartaLin.Services
             while (timeout > 0)
             {
                 timeout -= Time.deltaTime;
-                float progress = Mathf.Clamp01(timeout / _maxTimeout);
+                float progress = Mathf.Clamp01(timeout / maxTimeout);
                 renderer.material.SetFloat("_CutOff", progress);
                 yield return null;
             }
