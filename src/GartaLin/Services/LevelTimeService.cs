@@ -156,9 +156,9 @@ namespace GartaLin.Services
         public bool IsNeedFastThrow()
         {
 
-            var gstr = ConfigDatabase.instance.GetSection("globalsettings", "global");
-            var gFl = gstr.GetFloat("balance.daytimefastthrow", 5);
-            if (dayTimer.GetRest()>gFl)
+            var globalSection = ConfigDatabase.instance.GetSection("globalsettings", "global");
+            var fastThrowTime = globalSection.GetFloat("balance.daytimefastthrow", 5);
+            if (dayTimer.GetRest()>fastThrowTime)
             {
                 return true;
             }
@@ -255,9 +255,9 @@ namespace GartaLin.Services
         
         private void AlignMedal(RectTransform medal, Vector2 anchoredPosition, Vector2 sizeDelta, float progress)
         {
-            Vector2 objPosSilver = medal.anchoredPosition;
-            objPosSilver.y = anchoredPosition.y - sizeDelta.y * progress;
-            medal.anchoredPosition = objPosSilver;
+            Vector2 medalPos = medal.anchoredPosition;
+            medalPos.y = anchoredPosition.y - sizeDelta.y * progress;
+            medal.anchoredPosition = medalPos;
         }
 
         /// <summary>
@@ -302,8 +302,8 @@ namespace GartaLin.Services
         /// <returns></returns>
         public int GetLevelTime()
         {
-            var rule = levelRuleController.GetGameMode();
-            if (rule == Classes.eGameMode.RELAX)
+            var mode = levelRuleController.GetGameMode();
+            if (mode == Classes.eGameMode.RELAX)
             {
                 return (int)realTimeout;
             }
@@ -322,12 +322,12 @@ namespace GartaLin.Services
         /// <returns></returns>
         public int GetResourcesPoints()
         {
-            var platedResource = ConfigDatabase.instance.GetSection("globalsettings", "global").GetInt("points.resource.multiplier", 5);
+            var pointsPerResource = ConfigDatabase.instance.GetSection("globalsettings", "global").GetInt("points.resource.multiplier", 5);
             var resourceManager = uFrameKernel.Container.Resolve<ResourceManager>();
             int result = 0;
             foreach (var resource in resourceManager.GetResources())
             {
-                result += resource.Count * platedResource;
+                result += resource.Count * pointsPerResource;
             }
             return result;
         }
@@ -351,12 +351,12 @@ namespace GartaLin.Services
         public int GetTimePoints()
         {
             var mult = ConfigDatabase.instance.GetSection("globalsettings", "global").GetInt("points.time.multiplier", 5);
-            var rule = levelRuleController.GetGameMode();
-            if (rule == Classes.eGameMode.SUPERHARD)
+            var mode = levelRuleController.GetGameMode();
+            if (mode == Classes.eGameMode.SUPERHARD)
             {
                 mult = (int)((float)mult * 1.5f);
             }
-            if (rule == Classes.eGameMode.RELAX)
+            if (mode == Classes.eGameMode.RELAX)
             {
                 return (int)Mathf.Clamp(timeoutCurrent - realTimeout, 0, int.MaxValue) * mult;
             }
@@ -434,10 +434,10 @@ namespace GartaLin.Services
                     {
                         SoundManager.GetInstance().PlaySound("star_gone");
 
-                        PlayFXCmd X = new PlayFXCmd();
-                        X.position = goldMedal.transform.position;
-                        X.fxName = "fx-star";
-                        Publish(X);
+                        PlayFXCmd cmd = new PlayFXCmd();
+                        cmd.position = goldMedal.transform.position;
+                        cmd.fxName = "fx-star";
+                        Publish(cmd);
                     }
                 }
 
