@@ -219,7 +219,7 @@ namespace GartaLin.Services
             {
                 if (Input.GetMouseButtonDown(0))
                 {
-                    var newRect = Instantiate(guideRect, guideRect.transform.parent) as GameObject;
+                    var newRect = Instantiate(guideRect, guideRect.transform.parent);
 
                     newRect.SetActive(true);
 
@@ -358,11 +358,11 @@ namespace GartaLin.Services
         [WBCommand("opencomics", "Unlock all comicses", false)]
         public static void OpenComicses(object[] args)
         {
-            var p = UserProfileManager.GetInstance().GetCurrentProfile();
+            var profile = UserProfileManager.GetInstance().GetCurrentProfile();
 
             for (int j = 0; j < 10; j++)
             {
-                p.storage[string.Format("comics{0}_open", j)] = true;
+                profile.storage[string.Format("comics{0}_open", j)] = true;
             }
 
             UserProfileManager.GetInstance().Save();
