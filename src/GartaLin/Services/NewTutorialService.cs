@@ -74,7 +74,7 @@ namespace GartaLin.Services
         public override void SetupWindow(RectTransform tutorialWindow)
         {
             base.SetupWindow(tutorialWindow);
-            (tutorialWindow as RectTransform).position = Vector3.zero;
+            tutorialWindow.position = Vector3.zero;
             tutorialWindow.GetComponentInChildren<Text>().text = message;
         }
     }
@@ -117,7 +117,7 @@ namespace GartaLin.Services
         public override void SetupWindow(RectTransform tutorialWindow)
         {
             base.SetupWindow(tutorialWindow);
-            (tutorialWindow as RectTransform).position = target.transform.position;
+            tutorialWindow.position = target.transform.position;
             tutorialWindow.GetComponentInChildren<Text>().text = message;
 
             Canvas.ForceUpdateCanvases();
@@ -292,7 +292,7 @@ namespace GartaLin.Services
                 currentTarget = target;
                 target.Start();
                 tutorialWindow.gameObject.SetActive(true);
-                target.SetupWindow(tutorialWindow as RectTransform);
+                target.SetupWindow(tutorialWindow);
                 currentType = type;
             }
         }
