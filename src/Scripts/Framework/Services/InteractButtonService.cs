@@ -28,7 +28,7 @@ namespace GartaLin.Services
         /// </summary>
         public UIInteractButton GetButtonInstance(CatcherEntity target)
         {
-            GameObject go = GameObject.Instantiate(original.gameObject) as GameObject;
+            GameObject go = GameObject.Instantiate(original.gameObject);
             go.transform.parent = original.transform.parent;
             go.SetActive(true);
             go.transform.localScale = Vector3.one;
