@@ -224,16 +224,16 @@ namespace GartaLin
                 this.Publish(m);
                 SoundManager.GetInstance().PlaySound("impossible_task", false, -1);
 
-                GameObject barr = path != null ? path.GetBlockerObject() : null;
-                if(barr != null)
+                GameObject blocker = path != null ? path.GetBlockerObject() : null;
+                if(blocker != null)
                 {
-                    iTween.PunchScale(barr, iTween.Hash("amount", Vector3.one * 0.3f));
+                    iTween.PunchScale(blocker, iTween.Hash("amount", Vector3.one * 0.3f));
                     var mess = new ShowErrorPathCmd();
                     mess.path = path;
                     Publish(mess);
-                    var mess2 = new ShowArrowCmd();
-                    mess2.target = barr.GetComponent<IHintable>();
-                    Publish(mess2);
+                    var arrowCmd = new ShowArrowCmd();
+                    arrowCmd.target = blocker.GetComponent<IHintable>();
+                    Publish(arrowCmd);
                 }
                 return false;
             }
@@ -285,7 +285,7 @@ namespace GartaLin
                         if (workerSlot.workerType == taskTarget.GetWorkerType())
                         {
                             var m = new ShowArrowCmd();
-                            m.position = (Vector3)workerSlot.GetHintPosition();
+                            m.position = workerSlot.GetHintPosition();
                             this.Publish(m);
                         }
                     }
@@ -293,13 +293,13 @@ namespace GartaLin
                 return false;
             }
 
-            var ats = taskTarget.OnTryPushTask();
-            if (ats == eAvailableStatus.UNAVAILABLE)
+            var availableStatus = taskTarget.OnTryPushTask();
+            if (availableStatus == eAvailableStatus.UNAVAILABLE)
             {
                 return false;
             }
 
-            if (ats == eAvailableStatus.ORDER)
+            if (availableStatus == eAvailableStatus.ORDER)
             {
                 isPending = false;
             }
@@ -406,8 +406,7 @@ namespace GartaLin
 
         public bool CheckRequireResources(ITaskTarget target)
         {
-            bool result = resourceManager.HasResources(target.GetRequire());
-            return result;
+            return resourceManager.HasResources(target.GetRequire());
         }
 
         public bool CheckRequireWorkers(ITaskTarget target)
@@ -447,30 +446,30 @@ namespace GartaLin
 
             var barriers = path.GetAllBlockerObjects();
 
-            var means = barriers.Count < 3;
-            if (means)
+            var canOrder = barriers.Count < 3;
+            if (canOrder)
             {
                 foreach (GameObject barrier in barriers)
                 {
-                    ITaskTarget targetRstr = barrier.GetComponent<ITaskTarget>();
-                    if (targetRstr != null)
+                    ITaskTarget barrierTarget = barrier.GetComponent<ITaskTarget>();
+                    if (barrierTarget != null)
                     {
-                        Task task = GetTaskForTarget(targetRstr);
+                        Task task = GetTaskForTarget(barrierTarget);
                         if (task == null || task.status == Task.eTaskStatus.CANCELLED)
                         {
-                            means = false;
+                            canOrder = false;
                             break;
                         }
                     }
                     else
                     {
-                        means = false;
+                        canOrder = false;
                         break;
                     }
                 }
             }
 
-            return (means) ? eAvailableStatus.ORDER : eAvailableStatus.UNAVAILABLE;
+            return (canOrder) ? eAvailableStatus.ORDER : eAvailableStatus.UNAVAILABLE;
         }
 
         public eAvailableStatus GetPathAvailableStatus(GameObject from, GameObject to)
@@ -484,33 +483,33 @@ namespace GartaLin
 
             var barriers = pathRequestEvent.result.GetAllBlockerObjects();
 
-            var means = barriers.Count < 3;
-            if (means)
+            var canOrder = barriers.Count < 3;
+            if (canOrder)
             {
                 foreach (GameObject barrier in barriers)
                 {
-                    ITaskTarget targetRstr = barrier.GetComponent<ITaskTarget>();
-                    if (targetRstr != null)
+                    ITaskTarget barrierTarget = barrier.GetComponent<ITaskTarget>();
+                    if (barrierTarget != null)
                     {
-                        Task task = GetTaskForTarget(targetRstr);
-                        if (targetRstr.GetGameObject() != to)
+                        Task task = GetTaskForTarget(barrierTarget);
+                        if (barrierTarget.GetGameObject() != to)
                         {
                             if (task == null || task.status == Task.eTaskStatus.CANCELLED)
                             {
-                                means = false;
+                                canOrder = false;
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        means = false;
+                        canOrder = false;
                         break;
                     }
                 }
             }
 
-            return (means) ? eAvailableStatus.ORDER : eAvailableStatus.UNAVAILABLE;
+            return (canOrder) ? eAvailableStatus.ORDER : eAvailableStatus.UNAVAILABLE;
         }
 
         public eAvailableStatus GetPathAvailableStatus(ITaskTarget target)
@@ -529,35 +528,35 @@ namespace GartaLin
 
             var barriers = path.GetAllBlockerObjects();
 
-            var means = barriers.Count < 3;
-            if (means)
+            var canOrder = barriers.Count < 3;
+            if (canOrder)
             {
                 foreach (var barrier in barriers)
                 {
-                    var targetRstr = barrier.GetComponent<ITaskTarget>();
+                    var barrierTarget = barrier.GetComponent<ITaskTarget>();
 
 
-                    if (targetRstr != null)
+                    if (barrierTarget != null)
                     {
-                        var task = GetTaskForTarget(targetRstr);
-                        if (targetRstr != target)
+                        var task = GetTaskForTarget(barrierTarget);
+                        if (barrierTarget != target)
                         {
                             if (task == null || task.status == Task.eTaskStatus.CANCELLED)
                             {
-                                means = false;
+                                canOrder = false;
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        means = false;
+                        canOrder = false;
                         break;
                     }
                 }
             }
 
-            return (means) ? eAvailableStatus.ORDER : eAvailableStatus.UNAVAILABLE;
+            return (canOrder) ? eAvailableStatus.ORDER : eAvailableStatus.UNAVAILABLE;
         }
 
         public bool CheckPathForTarget(ITaskTarget target)
@@ -645,10 +644,10 @@ namespace GartaLin
         public bool IsClickable(ITaskTarget target)
         {
             GameObject obj = target.GetGameObject();
-            Collider2D[] clds = obj.GetComponentsInChildren<Collider2D>();
-            for (int i = 0; i < clds.Length; i++)
+            Collider2D[] colliders = obj.GetComponentsInChildren<Collider2D>();
+            for (int i = 0; i < colliders.Length; i++)
             {
-                if (uFrameKernel.Container.Resolve<InputService>().GetObjectUnder(clds[i].bounds.center) == obj)
+                if (uFrameKernel.Container.Resolve<InputService>().GetObjectUnder(colliders[i].bounds.center) == obj)
                 {
                     return true;
                 }
@@ -695,12 +694,12 @@ namespace GartaLin
 
         public void HighlightWorkerProviders(WorkerEntity.eWorkerType workerType)
         {
-            LivingBuilding[] LivingBuildings = FindObjectsOfType<LivingBuilding>();
-            for (int j = 0; j < LivingBuildings.Length; j++)
+            LivingBuilding[] livingBuildings = FindObjectsOfType<LivingBuilding>();
+            for (int j = 0; j < livingBuildings.Length; j++)
             {
-                if (LivingBuildings[j].CanProvideWorker(workerType))
+                if (livingBuildings[j].CanProvideWorker(workerType))
                 {
-                    LivingBuildings[j].SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
+                    livingBuildings[j].SendMessage("PunchHighlight", SendMessageOptions.DontRequireReceiver);
                 }
             }
         }
