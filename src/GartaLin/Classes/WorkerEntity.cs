@@ -142,12 +142,12 @@ namespace GartaLin.Classes
         {
             base.OnDestroy();
         }
-        public void SetAlpha(float v)
+        public void SetAlpha(float alpha)
         {
             for (int i = 0; i < spriteRenderers.Length; i++)
             {
                 var color = spriteRenderers[i].color;
-                color.a = v;
+                color.a = alpha;
                 spriteRenderers[i].color = color;
             }
         }
@@ -195,8 +195,7 @@ namespace GartaLin.Classes
             if (home == null)
             {
                 workerStatus = eWorkerStatus.BUSY;
-                var heroHome = Object.FindObjectOfType<MainBuilding>();
-                home = heroHome;
+                home = Object.FindObjectOfType<MainBuilding>();
                 homeSlot = 0;
                 brain.PushTask(new CharacterTaskWaitForPath(home.gameObject));
                 brain.PushTask(new CharacterFunctionTask(character =>
