@@ -56,14 +56,14 @@ namespace GartaLin.Classes
         public void OnPathLoaded()
         {
             for (int i = 0; i < targets.Length; ++i) {
-                var testEv = new PathRequestEvent() {
+                var pathRequestEvent = new PathRequestEvent() {
                     from = gameObject,
                     to = targets[i]
                 };
-                Publish(testEv);
+                Publish(pathRequestEvent);
 
-                if (testEv.result != null && testEv.result.IsValid() == true) {
-                    var blockerObjects = testEv.result.GetAllBlockerObjects();
+                if (pathRequestEvent.result != null && pathRequestEvent.result.IsValid() == true) {
+                    var blockerObjects = pathRequestEvent.result.GetAllBlockerObjects();
                     for (int c = 0; c < blockerObjects.Count; ++c) {
                         if (blockerObjects[c] != null) {
                             var _target = blockerObjects[c].GetComponent<ITaskTarget>();
