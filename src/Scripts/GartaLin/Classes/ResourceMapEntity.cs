@@ -866,8 +866,8 @@ namespace GartaLin.Classes
 
         public eSoundMode GetInteractSoundMode()
         {
-            var v = config.GetInt("soundmode", 0);
-            return (v > 0) ? (eSoundMode.SOUND_LOOP) : (eSoundMode.SOUND_ONCE);
+            var soundMode = config.GetInt("soundmode", 0);
+            return (soundMode > 0) ? (eSoundMode.SOUND_LOOP) : (eSoundMode.SOUND_ONCE);
         }
 
         public string GetInteractSoundKey()
