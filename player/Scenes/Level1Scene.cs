@@ -22,8 +22,7 @@ namespace Player
             var p5 = level.Point("p5", 3, 3, p1);
             var p6 = level.Point("p6", 6, 3, p5);
 
-            var worker = LevelBuilder.Worker("worker", WorkerEntity.eWorkerType.WORKER);
-            level.House<MainBuilding>("main-building", "house", -2, 0, 1, worker, 2, 0);
+            level.House<MainBuilding>("main-building", "house", -2, 0, 1, LevelBuilder.Worker("worker", WorkerEntity.eWorkerType.WORKER), 2, 0);
 
             var bush = level.Entity<ResourceRestoreable>("bush", "bush", 3, -1.5f, 0, 0.8f);
             LevelBuilder.States(bush, "map/bush-empty", "map/bush-growing", "map/bush");

@@ -15,8 +15,7 @@ namespace Player
             var p0 = level.Point("p0", 0, 0);
             var p1 = level.Point("p1", 4, 0, p0);
             level.Point("p2", 8, 0, p1);
-            var worker = LevelBuilder.Worker("worker", WorkerEntity.eWorkerType.WORKER);
-            level.House<MainBuilding>("main-building", "house", -2, 0, 1, worker, 2, 0);
+            level.House<MainBuilding>("main-building", "house", -2, 0, 1, LevelBuilder.Worker("worker", WorkerEntity.eWorkerType.WORKER), 2, 0);
             var hero = LevelBuilder.Worker("hero", WorkerEntity.eWorkerType.MAINHERO);
             hero.GetComponent<WorkerEntity>().isNeedHideHome = true;
             var cart = level.House<HeroMovingBuilding>("cart", "cart", 4, 1, 1, hero, 0, -1);

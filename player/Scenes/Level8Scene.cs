@@ -26,8 +26,7 @@ namespace Player
             var p4 = level.Point("p4", 12, 0, p3);
             var yard = level.Point("yard", 9, 3, p3);
 
-            var worker = LevelBuilder.Worker("worker", WorkerEntity.eWorkerType.WORKER);
-            level.House<MainBuilding>("main-building", "house", -2, 0, 1, worker, 2, 0);
+            level.House<MainBuilding>("main-building", "house", -2, 0, 1, LevelBuilder.Worker("worker", WorkerEntity.eWorkerType.WORKER), 2, 0);
 
             var bush = level.Entity<ResourceRestoreable>("bush", "bush", 3, -1.5f, 0, 0.8f);
             LevelBuilder.States(bush, "map/bush-empty", "map/bush-growing", "map/bush");
