@@ -59,8 +59,7 @@ namespace Player
             debug.guideRect = Player.Build.Image(debug.guideEditor.transform, "guide-rect", "ui/guide-rect").gameObject;
             debug.guideRect.SetActive(false);
             debug.guideEditor.SetActive(false);
-            var storm = Service<StormService>();
-            storm.gameObject.AddComponent<PlayMakerFSM>();
+            Service<StormService>().gameObject.AddComponent<PlayMakerFSM>();
 
             var markers = Service<TaskMarkerService>();
             markers.original = Marker<TaskMarkerEntity>("task-marker", pools);
@@ -105,10 +104,8 @@ namespace Player
             Player.Build.Text(floatText.original.transform, "Text");
             floatText.original.gameObject.SetActive(false);
 
-            var simplebar = Service<SimplebarService>();
-            simplebar.original = Bar<SimplebarEntity>("simple-bar", ui);
-            var upgradebar = Service<UpgradeBarService>();
-            upgradebar.original = Bar<UpgradeBarEntity>("upgrade-bar", ui);
+            Service<SimplebarService>().original = Bar<SimplebarEntity>("simple-bar", ui);
+            Service<UpgradeBarService>().original = Bar<UpgradeBarEntity>("upgrade-bar", ui);
             var attention = Service<AttentionService>();
             attention.original = Player.Build.Object<AttentionEntity>("attention", pools);
             attention.original.gameObject.AddComponent<SpriteRenderer>().sprite = Player.Build.Sprite("ui/attention");
