@@ -114,8 +114,7 @@ namespace UnityEngine
 
         internal static void Activate(GameObject root)
         {
-            var all = root.GetComponentsInChildren<MonoBehaviour>(false);
-            foreach (var behaviour in all) Awaken(behaviour);
+            foreach (var behaviour in root.GetComponentsInChildren<MonoBehaviour>(false)) Awaken(behaviour);
             foreach (var animator in root.GetComponentsInChildren<Animator>(false)) animator.Enter(animator.state);
         }
 
