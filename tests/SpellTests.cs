@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using GartaLin.Services;
 using Xunit;
 
 namespace Tests
@@ -15,7 +16,7 @@ namespace Tests
         static float Points(Session game)
         {
             var fill = Regex.Match(game.Look("ui-spell-panel/spell-bar"), @"fill ([\d.]+)\]");
-            return fill.Success ? float.Parse(fill.Groups[1].Value, CultureInfo.InvariantCulture) * 150f : 150f;
+            return fill.Success ? float.Parse(fill.Groups[1].Value, CultureInfo.InvariantCulture) * SpellService.pointsMax : SpellService.pointsMax;
         }
 
         static int Stars(Session game)
