@@ -56,14 +56,14 @@ namespace GartaLin.Classes
         public void OnPathLoaded()
         {
             for (int i = 0; i < targets.Length; ++i) {
-                var pathRequestEvent = new PathRequestEvent() {
+                var request = new PathRequestEvent() {
                     from = gameObject,
                     to = targets[i]
                 };
-                Publish(pathRequestEvent);
+                Publish(request);
 
-                if (pathRequestEvent.result != null && pathRequestEvent.result.IsValid() == true) {
-                    var blockerObjects = pathRequestEvent.result.GetAllBlockerObjects();
+                if (request.result != null && request.result.IsValid() == true) {
+                    var blockerObjects = request.result.GetAllBlockerObjects();
                     for (int c = 0; c < blockerObjects.Count; ++c) {
                         if (blockerObjects[c] != null) {
                             var _target = blockerObjects[c].GetComponent<ITaskTarget>();
