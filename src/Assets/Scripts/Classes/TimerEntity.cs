@@ -23,22 +23,22 @@ namespace GartaLin.Classes
 				GetComponent<Animator>().SetTrigger("throw");
 				timeout = config.GetFloat("restoretime", 0);
 				maxTimeout = config.GetFloat("restoretime", 0);
-				Services.ShowSimplebarCmd analog = new Services.ShowSimplebarCmd();
-				analog.target = this;
-				Publish(analog);
+				Services.ShowSimplebarCmd showCmd = new Services.ShowSimplebarCmd();
+				showCmd.target = this;
+				Publish(showCmd);
 
-				Services. ProgressSimplebarCmd analog2 = new Services .ProgressSimplebarCmd();
-				analog2.target = this;
-				analog2.progress = timeout/maxTimeout;
-				Publish(analog2);
+				Services. ProgressSimplebarCmd progressCmd = new Services .ProgressSimplebarCmd();
+				progressCmd.target = this;
+				progressCmd.progress = timeout/maxTimeout;
+				Publish(progressCmd);
 			}
 			else
 			{
 				GetComponent<Animator>().SetTrigger("throw");
 
-				Services. HideSimplebarCmd analog = new Services. HideSimplebarCmd();
-				analog.target = this;
-				Publish(analog);
+				Services. HideSimplebarCmd hideCmd = new Services. HideSimplebarCmd();
+				hideCmd.target = this;
+				Publish(hideCmd);
 			}
 				
 		}
@@ -64,16 +64,16 @@ namespace GartaLin.Classes
 					timeout = config.GetFloat("restoretime", 0);
 					maxTimeout = config.GetFloat("restoretime", 0);
 
-					Services.HideSimplebarCmd analog2 = new Services .HideSimplebarCmd();
-					analog2.target = this;
-					Publish(analog2);
+					Services.HideSimplebarCmd hideCmd = new Services .HideSimplebarCmd();
+					hideCmd.target = this;
+					Publish(hideCmd);
 				}
 				else
 				{
-					Services. ProgressSimplebarCmd analog2 = new Services .ProgressSimplebarCmd();
-					analog2.target = this;
-					analog2.progress = timeout/maxTimeout;
-					Publish(analog2);
+					Services. ProgressSimplebarCmd progressCmd = new Services .ProgressSimplebarCmd();
+					progressCmd.target = this;
+					progressCmd.progress = timeout/maxTimeout;
+					Publish(progressCmd);
 				}
 				
 			}
@@ -81,11 +81,10 @@ namespace GartaLin.Classes
 
 		public bool IsHaveTaskForTarget()
 		{
-			var task = new RequestTaskCmd();
-			task.taskTarget = this;
-			Publish(task);
-			bool result = (task.result!=null && task.result.status!=Task.eTaskStatus.FINISHED);
-            return result;
+			var request = new RequestTaskCmd();
+			request.taskTarget = this;
+			Publish(request);
+			return (request.result!=null && request.result.status!=Task.eTaskStatus.FINISHED);
 		}
 	}
 }
