@@ -67,7 +67,7 @@ namespace GartaLin.Classes
 
             if (worker.mover.animator.HasState(currentLayer, Animator.StringToHash("LadderUp")) && worker.mover.animator.HasState(currentLayer, Animator.StringToHash("LadderDown")))
             {
-                bool haveBug = worker.mover.animator.GetFloat("have_bag") > 0.01f;
+                bool haveBag = worker.mover.animator.GetFloat("have_bag") > 0.01f;
 
                 Vector3 direction = point.transform.position - worker.GetPosition();
                 direction.Normalize();
@@ -84,7 +84,7 @@ namespace GartaLin.Classes
                 {
                     if (dot > 0) // Up
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagUp", 0, currentLayer);
                         }
@@ -95,7 +95,7 @@ namespace GartaLin.Classes
                     }
                     else // Down
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagDown", 0, currentLayer);
                         }
@@ -109,7 +109,7 @@ namespace GartaLin.Classes
                 {
                     if (dot > 0) // Up
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagUpFlip", 0, currentLayer);
                         }
@@ -120,7 +120,7 @@ namespace GartaLin.Classes
                     }
                     else // Down
                     {
-                        if (haveBug)
+                        if (haveBag)
                         {
                             worker.mover.animator.CrossFade("LadderBagDownFlip", 0, currentLayer);
                         }
