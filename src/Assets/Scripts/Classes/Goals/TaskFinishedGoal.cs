@@ -9,7 +9,7 @@ namespace GartaLin.Classes.Goals
     public class TaskFinishedGoal : BaseGoal
     {
         private string[] guids;
-        private List<string> dGuids;
+        private List<string> remainingGuids;
         private int count;
         private string ev;
 
@@ -20,7 +20,7 @@ namespace GartaLin.Classes.Goals
             count = guids.Length;
             ev = accessor.GetString("event", string.Empty);
 
-            dGuids = new List<string>(guids);
+            remainingGuids = new List<string>(guids);
         }
 
         public override bool IsComplete()
@@ -44,7 +44,7 @@ namespace GartaLin.Classes.Goals
                     if (Array.IndexOf(guids, data[0]) > -1)
                     {
                         count--;
-                        dGuids.Remove(data[0] as string);
+                        remainingGuids.Remove(data[0] as string);
                     }
                 }
             }
@@ -58,9 +58,9 @@ namespace GartaLin.Classes.Goals
 
             for (int i = 0; i < entities.Length; i++)
             {
-                for (int j = 0; j < dGuids.Count; j++)
+                for (int j = 0; j < remainingGuids.Count; j++)
                 {
-                    if (entities[i].guid == dGuids[j])
+                    if (entities[i].guid == remainingGuids[j])
                         targets.Add(entities[i].gameObject);
                 }
             }
