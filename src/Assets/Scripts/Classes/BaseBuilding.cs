@@ -95,9 +95,9 @@ namespace GartaLin.Classes
             
             if (_upgradeState) {
                 if (_upgradeTimeout <= 0) {
-                    var buildingUpgradeBroke = new HideUpgradeBarCmd();
-                    buildingUpgradeBroke.target = this;
-                    Publish(buildingUpgradeBroke);
+                    var hideUpgradeBarCmd = new HideUpgradeBarCmd();
+                    hideUpgradeBarCmd.target = this;
+                    Publish(hideUpgradeBarCmd);
                     _upgradeState = false;
 
                     var stopFxEvent = new StopFxCmd();
@@ -106,10 +106,10 @@ namespace GartaLin.Classes
                     SimulateTaskComplete();
                 } else {
                     _upgradeTimeout -= Time.deltaTime;
-                    var showPowerSupplyUpgradeBarEvent = new ProgressUpgradeBarCmd();
-                    showPowerSupplyUpgradeBarEvent.target = this;
-                    showPowerSupplyUpgradeBarEvent.progress = 1 - _upgradeTimeout / 3f;
-                    Publish(showPowerSupplyUpgradeBarEvent);
+                    var progressUpgradeBarCmd = new ProgressUpgradeBarCmd();
+                    progressUpgradeBarCmd.target = this;
+                    progressUpgradeBarCmd.progress = 1 - _upgradeTimeout / 3f;
+                    Publish(progressUpgradeBarCmd);
                 }
             }
         }
@@ -357,9 +357,9 @@ namespace GartaLin.Classes
                 var stopFxEvent = new StopFxCmd();
                 stopFxEvent.owner = this;
                 Publish(stopFxEvent);
-                var buildingUpgradeBroke = new HideUpgradeBarCmd();
-                buildingUpgradeBroke.target = this;
-                Publish(buildingUpgradeBroke);
+                var hideUpgradeBarCmd = new HideUpgradeBarCmd();
+                hideUpgradeBarCmd.target = this;
+                Publish(hideUpgradeBarCmd);
                 var pushResourcesEvent = new PushResourcesCmd();
                 pushResourcesEvent.resources = _upgradeCatchedResources;
                 Publish(pushResourcesEvent);
@@ -399,9 +399,9 @@ namespace GartaLin.Classes
                     Publish(showFloatResourcesEvent);
                     _upgradeState = true;
                     _upgradeTimeout = 3;
-                    var showPowerSupplyUpgradeBarEvent = new ShowUpgradeBarCmd();
-                    showPowerSupplyUpgradeBarEvent.target = this;
-                    Publish(showPowerSupplyUpgradeBarEvent);
+                    var showUpgradeBarCmd = new ShowUpgradeBarCmd();
+                    showUpgradeBarCmd.target = this;
+                    Publish(showUpgradeBarCmd);
                     SoundManager.GetInstance().PlaySound(transform.position, "building_upgrade", false);
                     var playFXEvent = new PlayFXCmd();
                     playFXEvent.fxName = "fx-build-smoke-small";
