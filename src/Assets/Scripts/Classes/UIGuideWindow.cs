@@ -25,23 +25,23 @@ namespace GartaLin.Classes
         public override void Awake()
         {
             base.Awake();
-            var hlp = GameObject.Find("guide-help").GetComponentInChildren<Button>();
-            hlp.onClick.AddListener(OnHelpClick);
+            var helpButton = GameObject.Find("guide-help").GetComponentInChildren<Button>();
+            helpButton.onClick.AddListener(OnHelpClick);
 
             this.OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(x =>
             {
                 var idx = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
                 isBonusMode = GartaLin.Components.UIGlobalMapWindow.IsBonusLevel(idx);
-                GuideAsset _guideAsset = null;
+                GuideAsset loadedGuideAsset = null;
 
                 if (PreloaderService.instance != null)
                 {
-                    _guideAsset = PreloaderService.instance.GetGuide(idx);
+                    loadedGuideAsset = PreloaderService.instance.GetGuide(idx);
                 }
                 
-                if (_guideAsset != null)
+                if (loadedGuideAsset != null)
                 {
-                    guideAsset = _guideAsset;
+                    guideAsset = loadedGuideAsset;
 
                     if (!isBonusMode)
                     {
@@ -132,9 +132,9 @@ namespace GartaLin.Classes
                 
             }
 
-            var l = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
-            header.text = TR._("level_" + l + ".header");
-            description.text = GetDescription(string.Format("guide_{0}_{1}", l, idx));
+            var level = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
+            header.text = TR._("level_" + level + ".header");
+            description.text = GetDescription(string.Format("guide_{0}_{1}", level, idx));
             guideImage.sprite = guideAsset.sprites[idx];
 
             lastSelected = idx;
