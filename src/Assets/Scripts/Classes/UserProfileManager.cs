@@ -37,14 +37,14 @@ namespace GartaLin.Classes
 
         public bool IsCastlePartOpened(int part)
         {
-            var pr = MODE_PREFIX(string.Format("castle_{0}", part));
-            return storage.ContainsKey(pr);
+            var key = MODE_PREFIX(string.Format("castle_{0}", part));
+            return storage.ContainsKey(key);
         }
 
         public void SetCastlePartOpened(int part)
         {
-            var pr = MODE_PREFIX(string.Format("castle_{0}", part));
-            storage[pr] = true;
+            var key = MODE_PREFIX(string.Format("castle_{0}", part));
+            storage[key] = true;
         }
 
         public int GetTime(int level)
@@ -101,8 +101,7 @@ namespace GartaLin.Classes
         public bool IsWorldUnlocked(int i)
         {
             if (i < 1) return true;
-            var b = storage.ContainsKey(MODE_PREFIX("world_unlocked_" + i));
-            return b;
+            return storage.ContainsKey(MODE_PREFIX("world_unlocked_" + i));
         }
 
         public eGameMode GetGameMode()
@@ -112,8 +111,7 @@ namespace GartaLin.Classes
 
         public bool IsPuzzleCollected(string partId)
         {
-            var t = true;
-            return storage.ContainsKey("puzzle_" + partId) && (bool)storage["puzzle_" + partId] == t;
+            return storage.ContainsKey("puzzle_" + partId) && (bool)storage["puzzle_" + partId] == true;
         }
 
         public bool IsPuzzleCompleted(int puzzleNumber)
