@@ -122,7 +122,7 @@ namespace GartaLin.Components
 
             this.OnEvent<SpellPointsChanged>().Subscribe(changed =>
             {
-                fillImage.fillAmount = changed.points / 150f;
+                fillImage.fillAmount = changed.points / SpellService.pointsMax;
             });
 
             this.OnEvent<UISpellSlotSetActiveEvent>().Subscribe(mEvent =>
@@ -146,7 +146,7 @@ namespace GartaLin.Components
             {
                 if (slots.Length > change.index)
                 {
-                    var progress = change.points / 150f;
+                    var progress = change.points / SpellService.pointsMax;
                     AlignMedal(slots[change.index].GetComponent<RectTransform>(), fillImage.rectTransform.anchoredPosition,
                         fillImage.rectTransform.sizeDelta, progress);
                     slots[change.index].spellType = change.type;
@@ -215,13 +215,13 @@ namespace GartaLin.Components
 
             for (int i = 0; i < slots.Length; i++)
             {
-                var f = spellService.GetRunningSpellPercent(slots[i].spellType);
+                var percent = spellService.GetRunningSpellPercent(slots[i].spellType);
 
-                if(f < 0) continue;
+                if(percent < 0) continue;
 
-                if (f > 0.05f)
+                if (percent > 0.05f)
                 {
-                    slots[i].active.fillAmount = f;
+                    slots[i].active.fillAmount = percent;
                 }
                 else
                 {
