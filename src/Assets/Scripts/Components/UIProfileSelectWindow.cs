@@ -97,10 +97,10 @@ namespace GartaLin.Components
 
         public int GetSlotIndexUnderCursor()
         {
-            PointerEventData m_PointerEventData = new PointerEventData(EventSystem.current);
-            m_PointerEventData.position = Input.mousePosition;
+            PointerEventData pointerEventData = new PointerEventData(EventSystem.current);
+            pointerEventData.position = Input.mousePosition;
             List<RaycastResult> results = new List<RaycastResult>();
-            EventSystem.current.RaycastAll(m_PointerEventData, results);
+            EventSystem.current.RaycastAll(pointerEventData, results);
             if (results.Count > 0)
             {
                 return Array.IndexOf(slots, results[0].gameObject.transform);
