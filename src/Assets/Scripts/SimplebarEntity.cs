@@ -12,7 +12,7 @@ namespace GartaLin.Classes
         public override void Awake()
         {
             base.Awake();
-            fill = ((Transform)transform.FindChild("fill")).GetComponent<Image>();
+            fill = transform.FindChild("fill").GetComponent<Image>();
         }
 
         public void UpdateProgress(float progress)
@@ -23,8 +23,8 @@ namespace GartaLin.Classes
         public void SetTarget(IHintable target)
         {
             this.target = target;
-            ((Transform)GetComponent<RectTransform>()).localScale = Vector3.one;
-            ((Transform)transform.GetComponent<RectTransform>()).position = target.GetProgressBarPosition();
+            GetComponent<RectTransform>().localScale = Vector3.one;
+            transform.GetComponent<RectTransform>().position = target.GetProgressBarPosition();
         }
     }
 }

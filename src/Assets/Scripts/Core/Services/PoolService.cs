@@ -40,7 +40,7 @@ namespace GartaLin.Services
 
         private Entity PopulateFunction(Entity original)
         {
-            var instance = (GameObject)GameObject.Instantiate(original.gameObject);
+            var instance = GameObject.Instantiate(original.gameObject);
             instance.name = original.name;
             instance.transform.SetParent(original.transform.parent != null ? original.transform.parent : this.transform.Find(instance.name));
             return instance.GetComponent<Entity>();
