@@ -34,9 +34,8 @@ namespace GartaLin.Classes
 
             var w = Mathf.Lerp(0, distance, barImage.fillAmount);
 
-            var mpos = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f, 0f);
+            var position = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2f, 0f);
 
-            var position = (Vector3) mpos;
             var beginPosition = trail.transform.position;
             bool moving = true;
             var timeout = 0f;
