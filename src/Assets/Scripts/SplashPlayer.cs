@@ -58,9 +58,8 @@ public class SplashPlayer : MonoBehaviour
     {
         var texture = LoadTexturePNG(filename);
         if (texture == null) return null;
-        var sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 100f, 0,
+        return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 100f, 0,
             SpriteMeshType.FullRect, new Vector4(0, 0, 0, 0));
-        return sprite;
     }
 
 
