@@ -28,7 +28,7 @@ public class PandaEntity : ResourceMapEntity
 
     public override bool IsWorkAvailable()
     {
-        TaskService task = uFrameKernel.Container.Resolve<TaskService> ();
+        TaskService taskService = uFrameKernel.Container.Resolve<TaskService> ();
         return base.IsWorkAvailable() && home != null;
     }
 
@@ -49,9 +49,8 @@ public class PandaEntity : ResourceMapEntity
         eAvailableStatus result = base.IsOutlineAvailable ();
         if (result != eAvailableStatus.UNAVAILABLE) 
         {
-            TaskService task = uFrameKernel.Container.Resolve<TaskService> ();
-            eAvailableStatus pathAvailableResult = task.GetPathAvailableStatus (gameObject, home.gameObject);
-            return pathAvailableResult;
+            TaskService taskService = uFrameKernel.Container.Resolve<TaskService> ();
+            return taskService.GetPathAvailableStatus (gameObject, home.gameObject);
         } 
         else 
         {
@@ -68,13 +67,13 @@ public class PandaEntity : ResourceMapEntity
 
     public override bool CanTransiteToPending ()
     {
-        TaskService task = uFrameKernel.Container.Resolve<TaskService> ();
+        TaskService taskService = uFrameKernel.Container.Resolve<TaskService> ();
 
         var request = new PathRequestEvent { from = this.gameObject, to = home.gameObject };
         Publish(request);
         var path = request.result;
 
-        var pathAvailableResult = task.GetPathAvailableStatus(path);
+        var pathAvailableResult = taskService.GetPathAvailableStatus(path);
         Debug.Log(pathAvailableResult);
         if (pathAvailableResult == eAvailableStatus.PENDING) return true;
         return false;
@@ -84,14 +83,14 @@ public class PandaEntity : ResourceMapEntity
     {
         if (home == null) return eAvailableStatus.UNAVAILABLE;
 
-        TaskService task = uFrameKernel.Container.Resolve<TaskService> ();
+        TaskService taskService = uFrameKernel.Container.Resolve<TaskService> ();
 
         var request = new PathRequestEvent { from = this.gameObject, to = home.gameObject };
         Publish(request);
         var path = request.result;
 
         var isValid = request.result != null && request.result.IsValid() && !request.result.IsBlocked();
-        var pathAvailableResult = task.GetPathAvailableStatus(path);
+        var pathAvailableResult = taskService.GetPathAvailableStatus(path);
         if (pathAvailableResult == eAvailableStatus.UNAVAILABLE)
         {
             Publish(new ShowHintCmd { target = this.GetComponent<IHintable>(), overrideHeader = TR._("game.message.nopath"), workerType = GetWorkerType(), showRequire = false, click = true, showDescription = false, showProduce = false, showWillProduce = false, headerColor = new Color(188 / 255f, 11 / 255f, 11 / 255f) });
