@@ -2,11 +2,11 @@ using UnityEngine;
 
 namespace GartaLin.Components {
     public class UIClipSlot : UnityEngine.MonoBehaviour {
-        GameObject enabled, disabled;
+        GameObject enabledObject, disabledObject;
 
         public void Awake() {
-            enabled = transform.FindChild("enabled").gameObject;
-            disabled = transform.FindChild("disabled").gameObject;
+            enabledObject = transform.FindChild("enabled").gameObject;
+            disabledObject = transform.FindChild("disabled").gameObject;
         }
 
         public void ToggleVisible(bool flag) {
@@ -14,13 +14,13 @@ namespace GartaLin.Components {
         }
 
         public void ToggleEnabled(bool flag) {
-            if (enabled == null || disabled == null) {
-                enabled = transform.FindChild("enabled").gameObject;
-                disabled = transform.FindChild("disabled").gameObject;
+            if (enabledObject == null || disabledObject == null) {
+                enabledObject = transform.FindChild("enabled").gameObject;
+                disabledObject = transform.FindChild("disabled").gameObject;
             }
-            if (enabled != null && disabled != null) {
-                enabled.SetActive(flag);
-                disabled.SetActive(!flag);
+            if (enabledObject != null && disabledObject != null) {
+                enabledObject.SetActive(flag);
+                disabledObject.SetActive(!flag);
             }
         }
 
