@@ -242,15 +242,15 @@ namespace GartaLin.Classes
             List<OptionBinding> result = new List<OptionBinding>();
             var type = typeof(OptionsManager);
             PropertyInfo[] options = type.GetProperties(BindingFlags.Public | BindingFlags.Static);
-            foreach (PropertyInfo o in options)
+            foreach (PropertyInfo property in options)
             {
-                object[] ret = o.GetCustomAttributes(typeof(BaseOption), true);
-                foreach (object attr in ret)
+                object[] attributes = property.GetCustomAttributes(typeof(BaseOption), true);
+                foreach (object attr in attributes)
                 {
                     if (attr is BaseOption)
                     {
                         if (string.IsNullOrEmpty(tag) || tag == (attr as BaseOption).GetTag()) {
-                            result.Add(new OptionBinding(o, attr as BaseOption, type));
+                            result.Add(new OptionBinding(property, attr as BaseOption, type));
                         }
                     }
                 }

@@ -153,8 +153,8 @@ public class UICastleItemController : uFrameComponent, IPointerExitHandler, IPoi
             }
         }
         for (int i = 0; i < emissionModules.Length; i++) {
-            var m = emissionModules[i];
-            m.enabled = alpha < 1f ? false : true;
+            var emission = emissionModules[i];
+            emission.enabled = alpha < 1f ? false : true;
         }
     }
     
