@@ -132,7 +132,7 @@ namespace GartaLin.Classes.AnimalActions
                 case kFlyToMainEventKey:
                     EnableStealing();
                     break;
-                case "hit_begin":
+                case RavenBird.kHitingKey:
                     if (count >= awayCount)
                         return;
                     currentState = eState.HIT;
