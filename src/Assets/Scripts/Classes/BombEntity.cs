@@ -48,9 +48,9 @@ namespace GartaLin.Classes
             OnLevelInitialize();
             if (isRunning)
             {
-                var progress = new ShowSimplebarCmd();
-                progress.target = this;
-                Publish(progress);
+                var showCmd = new ShowSimplebarCmd();
+                showCmd.target = this;
+                Publish(showCmd);
             }
             UpdateSimpleBar();
             this.OnEvent<EventTaskCompleted>().Subscribe(x =>
@@ -75,9 +75,9 @@ namespace GartaLin.Classes
                 }
                 isRunning = true;
                 bombSound = SoundManager.GetInstance().PlaySound(sound, true);
-                var progress = new ShowSimplebarCmd();
-                progress.target = this;
-                Publish(progress);
+                var showCmd = new ShowSimplebarCmd();
+                showCmd.target = this;
+                Publish(showCmd);
             }
         }
 
@@ -146,9 +146,9 @@ namespace GartaLin.Classes
                     {
                         bombSound.Stop();
                     }
-                    var progress = new HideSimplebarCmd();
-                    progress.target = this;
-                    Publish(progress);
+                    var hideCmd = new HideSimplebarCmd();
+                    hideCmd.target = this;
+                    Publish(hideCmd);
                     LevelUp();
                     SoundManager.GetInstance().PlaySound(
                         "explosion_3", false);
@@ -177,10 +177,10 @@ namespace GartaLin.Classes
 
         private void UpdateSimpleBar()
         {
-            var progress = new ProgressSimplebarCmd();
-            progress.target = this;
-            progress.progress = timeout / maxTimeout;
-            Publish(progress);
+            var progressCmd = new ProgressSimplebarCmd();
+            progressCmd.target = this;
+            progressCmd.progress = timeout / maxTimeout;
+            Publish(progressCmd);
         }
 
         public override void OnTaskStatus(Task.eTaskStatus taskStatus)
@@ -197,9 +197,9 @@ namespace GartaLin.Classes
             }
             else if (taskStatus == Task.eTaskStatus.CANCELLED)
             {
-                var progress = new ShowSimplebarCmd();
-                progress.target = this;
-                Publish(progress);
+                var showCmd = new ShowSimplebarCmd();
+                showCmd.target = this;
+                Publish(showCmd);
                 UpdateSimpleBar();
             }
 
