@@ -319,12 +319,12 @@ namespace GartaLin.Classes
 
         public void Save()
         {
-            var array = new string[profiles.Length];
-            for (var i = 0; i < array.Length; i++)
+            var profilesNames = new string[profiles.Length];
+            for (var i = 0; i < profilesNames.Length; i++)
             {
-                array[i] = profiles[i].name;
+                profilesNames[i] = profiles[i].name;
             }
-            BinarySerializer.Serialize(GetSaveDirectory() + "profiles.dat", array);
+            BinarySerializer.Serialize(GetSaveDirectory() + "profiles.dat", profilesNames);
             for (var j = 0; j < profiles.Length; j++)
             {
                 BinarySerializer.Serialize(
@@ -365,12 +365,12 @@ namespace GartaLin.Classes
         {
             if (System.IO.File.Exists(GetSaveDirectory() + "profiles.dat"))
             {
-                var array = BinarySerializer.Deserialize(GetSaveDirectory() + "profiles.dat") as string[];
-                profiles = new UserProfile[array.Length];
-                for (int i = 0; i < array.Length; i++)
+                var profilesNames = BinarySerializer.Deserialize(GetSaveDirectory() + "profiles.dat") as string[];
+                profiles = new UserProfile[profilesNames.Length];
+                for (int i = 0; i < profilesNames.Length; i++)
                 {
                     profiles[i] = BinarySerializer.Deserialize(
-                        GetSaveDirectory() + System.IO.Path.Combine(GetHash(array[i]), "profile.dat")) as UserProfile;
+                        GetSaveDirectory() + System.IO.Path.Combine(GetHash(profilesNames[i]), "profile.dat")) as UserProfile;
                 }
             }
         }
