@@ -30,13 +30,13 @@ namespace GartaLin.Classes
 
             this.OnEvent<LevelSettingsServiceLoadedEvent>().Subscribe(x =>
             {
-                var idx = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
-                isBonusMode = GartaLin.Components.UIGlobalMapWindow.IsBonusLevel(idx);
+                var level = uFrameKernel.Container.Resolve<LevelSettingsService>().currentLevel;
+                isBonusMode = GartaLin.Components.UIGlobalMapWindow.IsBonusLevel(level);
                 GuideAsset loadedGuideAsset = null;
 
                 if (PreloaderService.instance != null)
                 {
-                    loadedGuideAsset = PreloaderService.instance.GetGuide(idx);
+                    loadedGuideAsset = PreloaderService.instance.GetGuide(level);
                 }
                 
                 if (loadedGuideAsset != null)
