@@ -80,9 +80,8 @@ namespace Assets.Game.Classes
             // From corner fill ammount
             float distance = Vector2.Distance(corners[1], corners[3]);
             float w = Mathf.Lerp(0, distance, image.fillAmount);
-            Vector3 target = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2, 0);
+            Vector3 position = new Vector3(corners[0].x + w, (corners[0].y + corners[1].y) / 2, 0);
 
-            Vector3 position = target;
             Vector3 beginPosition = trail.transform.position;
 
             bool moving = true;
