@@ -40,7 +40,7 @@ namespace Assets.Game.Services
         private float currentTimeRestart;
         private int tapCount;
 
-        private bool enabled;
+        private bool stormEnabled;
 
         private bool isFirstStartHasBeen = false;
         private bool snowStormRunning = false;
@@ -68,7 +68,7 @@ namespace Assets.Game.Services
 
         private void InitConfigValues()
         {
-            enabled = settingsService.levelConfig.GetBool("storm_service_enabled", false);
+            stormEnabled = settingsService.levelConfig.GetBool("storm_service_enabled", false);
             tapCount = settingsService.levelConfig.GetInt("storm_service_tapcount", 0);
             firstStartTime = settingsService.levelConfig.GetFloat("storm_service_firststarttime", 0);
 
@@ -84,7 +84,7 @@ namespace Assets.Game.Services
 
         public void Update()
         {
-            if (enabled)
+            if (stormEnabled)
             {
                 if (!uFrameKernel.IsKernelLoaded)
                 {
