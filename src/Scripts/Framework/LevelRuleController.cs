@@ -92,7 +92,7 @@ namespace GartaLin.Services
                     isFinishAnimationComplete = false;
                     unlockedAchievements.Clear();
 
-                    var gsettings = x.SceneRoot as GameScene;
+                    var gameScene = x.SceneRoot as GameScene;
 
                     // показываем брифинг уровня
                     if (uFrameKernel.IsKernelLoaded)
@@ -103,7 +103,7 @@ namespace GartaLin.Services
                                 {
                                     ShowStartPanel();
                                 });
-                            }, gsettings.Settings.levelNumber);
+                            }, gameScene.Settings.levelNumber);
                     }
 
                     UserProfile prof = UserProfileManager.GetInstance().GetCurrentProfile();
