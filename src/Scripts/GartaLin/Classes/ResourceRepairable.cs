@@ -93,8 +93,7 @@ namespace GartaLin.Classes
 
             for (int i = 0; i < transform.childCount; i++)
             {
-                var child = transform.GetChild(i);
-                childs.Add(child);
+                childs.Add(transform.GetChild(i));
                 childs[i].gameObject.SetActive(false);
             }
 
