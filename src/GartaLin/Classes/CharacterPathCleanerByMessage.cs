@@ -66,13 +66,13 @@ namespace GartaLin.Classes
                     var blockerObjects = request.result.GetAllBlockerObjects();
                     for (int c = 0; c < blockerObjects.Count; ++c) {
                         if (blockerObjects[c] != null) {
-                            var _target = blockerObjects[c].GetComponent<ITaskTarget>();
+                            var target = blockerObjects[c].GetComponent<ITaskTarget>();
 
                             brain.PushTask(new CharacterTaskMoveTo(blockerObjects[c]));
 
                             brain.PushTask(new CharacterFunctionTask(x => {
                                 isWaiting = true;
-                                currentTask = _target;
+                                currentTask = target;
                             }));
 
                             brain.PushTask(new CharacterFunctionTask(x => {
@@ -88,7 +88,7 @@ namespace GartaLin.Classes
                             }));
 
                             brain.PushTask(new CharacterFunctionTask(x => {
-                                (_target as ResourceMapEntity).SimulateTaskComplete();
+                                (target as ResourceMapEntity).SimulateTaskComplete();
                             }));
                         }
                     }
