@@ -117,8 +117,8 @@ namespace GartaLin.Classes
             if (state == eState.WAITING) {
                 waitTime -= Time.deltaTime;
                 if (waitTime <= 0) {
-                    var _target = GetTarget();
-                    if (_target == null) {
+                    var nextTarget = GetTarget();
+                    if (nextTarget == null) {
                         waitTime = UnityEngine.Random.Range(waitTimeMin, waitTimeMax);
                     } else {
                         state = eState.MOVE_TO;
