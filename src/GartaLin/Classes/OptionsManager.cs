@@ -213,10 +213,10 @@ namespace GartaLin.Classes
                 {
                     if (args[i].StartsWith("--display") && i + 1 < args.Length)
                     {
-                        int num = 0;
-                        if (int.TryParse(args[i + 1], out num))
+                        int display = 0;
+                        if (int.TryParse(args[i + 1], out display))
                         {
-                            DisplayNumber = num;
+                            DisplayNumber = display;
                            UserProfileManager.GetInstance().Save();
                         }
                     }
