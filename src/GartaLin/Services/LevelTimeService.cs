@@ -104,8 +104,7 @@ namespace GartaLin.Services
             var dayTimeObject = GameObject.Find("ui-daytime");
             if (dayTimeObject!=null)
             {
-                var img = dayTimeObject.transform.FindChild("fill");
-                dayTimeFill = img.GetComponent<UnityEngine.UI.Image>();
+                dayTimeFill = dayTimeObject.transform.FindChild("fill").GetComponent<UnityEngine.UI.Image>();
             }           
             InitializeUserInterface();
 
