@@ -117,7 +117,7 @@ public class PandaEntity : ResourceMapEntity
         }));
 
         brain.PushTask(new CharacterFunctionTask(delegate(CharacterEntity x) {
-            (x as WorkerEntity).overrideMovingState = 2;
+            (x as WorkerEntity).overrideMovingState = (int)WorkerEntity.eMovingState.PANDA;
             foreach (var sr in spriteRenderers) sr.enabled = false;
             (x as WorkerEntity).animator.SetFloat("is_panda", 1);
         }));
