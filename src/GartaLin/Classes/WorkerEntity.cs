@@ -250,11 +250,11 @@ namespace GartaLin.Classes
                 }
                 else
                 {
-                    var cmd = new PathRequestEvent();
-                    cmd.from = Object.FindObjectOfType<MainBuilding>().gameObject;
-                    cmd.to = exitObject.gameObject;
-                    Publish(cmd);
-                    if (cmd.result != null && cmd.result.IsValid() && !cmd.result.IsBlocked())
+                    var request = new PathRequestEvent();
+                    request.from = Object.FindObjectOfType<MainBuilding>().gameObject;
+                    request.to = exitObject.gameObject;
+                    Publish(request);
+                    if (request.result != null && request.result.IsValid() && !request.result.IsBlocked())
                     {
                         brain.PushTask(new CharacterFunctionTask(character =>
                                                                      {
